@@ -1,0 +1,64 @@
+using ObvaTro;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace FenbeTia
+{
+	public class UIButtonTower : MonoBehaviour
+	{
+		[SerializeField] private GameObject m_objLock;
+		[SerializeField] private Text		m_txtLock;
+		[SerializeField] private Button		m_btnTower;
+		[SerializeField] private GameObject m_objOpen;
+
+		private int	m_iOpenLevel;
+
+		public void OnClick()
+		{
+			// With no empty tower slot, reuse the selected slot if it is a tower slot, otherwise
+			// fall back to slot 0.
+			int idxEmpty = NHeroManager.GetUserDeckEmptyIndex( DECK_TYPE.TOWER );
+			if( idxEmpty < 0 ) {
+				if( UIUnitSlotItem.selectedSlotInfo.deckType == DECK_TYPE.TOWER ) {
+					idxEmpty = UIUnitSlotItem.selectedSlotInfo.slotIndex;
+				} else {
+					idxEmpty = 0;
+				}
+			}
+
+			UIUnitSlotItem.selectedSlot.value = new SlotInfo( idxEmpty, DECK_TYPE.TOWER );
+
+			UIHeroList.RequestOpen( UIUnitSlotItem.selectedSlotInfo );
+		}
+
+		private void OnCastleLevel( ObEncInt argCastleLevel )
+		{
+			int level = argCastleLevel;
+			// Equal counts as open: the lock clears once the castle level reaches the open level.
+			bool isLocked = level < m_iOpenLevel;
+
+			m_objLock.SafeSetActive( isLocked );
+			m_objOpen.SafeSetActive( !isLocked );
+
+			if( m_btnTower != null ) {
+				m_btnTower.interactable = !isLocked;
+			}
+		}
+		private void OnDestroy()
+		{
+			NUserManager.castleLevel.DelObserver( OnCastleLevel );
+		}
+
+		private void Start()
+		{
+			// Set before subscribing, because the castle level handler compares against it.
+			m_iOpenLevel = NCastleSettings.data.GetTowerOpenLevel( 1 );
+
+			if( m_txtLock != null ) {
+				m_txtLock.SetCastleLevelText( m_iOpenLevel );
+			}
+
+			NUserManager.castleLevel.AddObserver( OnCastleLevel, true );
+		}
+	}
+}

@@ -1,0 +1,12 @@
+public enum ModelType
+{
+    /// <summary>
+    /// None is first as the default; tower stages then run from foundation to third.
+    /// </summary>
+    None,
+    Normal,
+    FoundationOfTower,
+    FirstStepOfTower,
+    SecondStepOfTower,
+    ThirdStepOfTower
+}

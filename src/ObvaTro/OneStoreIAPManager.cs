@@ -1,0 +1,15 @@
+using UnityEngine;
+using EventEx;
+
+namespace ObvaTro
+{
+	/// <summary>
+	/// Static purchase entry that takes a product id and holds no instance state.
+	/// </summary>
+	public class OneStoreIAPManager
+	{
+		public static void RequestPurchaseProduct(string id)
+		{
+		}
+	}
+}

@@ -1,0 +1,13 @@
+#if (UNITY_ANDROID || UNITY_IOS) && !UNITY_EDITOR
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.Purchasing.Security;
+using EventEx;
+#endif
+
+namespace ObvaTro
+{
+    public class UnityIAPManager
+    {
+    }
+}

@@ -1,0 +1,13 @@
+namespace ObvaTro
+{
+  using UnityEngine;
+
+  public class UserIdentity : MonoBehaviour
+  {
+    private void Start() {
+    }
+
+    private void Update() {
+    }
+  }
+}

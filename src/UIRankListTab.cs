@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class UIRankListTab : MonoBehaviour
+{
+    void Start()
+    {
+        
+    }
+
+    void Update()
+    {
+        
+    }
+}
