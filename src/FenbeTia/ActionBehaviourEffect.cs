@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using FenbeTia;
 
 using UnityEngine;
-using UnityEngine.Serialization;
 
 namespace FenbeTia
 {

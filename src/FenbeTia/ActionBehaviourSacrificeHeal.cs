@@ -3,8 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using FenbeTia;
-using HorizonEngine;
-using SkillSystem;
+using static FenbeTia.SkillSystem;
 
 namespace FenbeTia
 {

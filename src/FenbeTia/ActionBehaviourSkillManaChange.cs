@@ -2,8 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using FenbeTia;
-using HorizonEngine;
-using SkillSystem;
+using static FenbeTia.SkillSystem;
 using UnityEngine;
 
 namespace FenbeTia

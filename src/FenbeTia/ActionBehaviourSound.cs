@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using ObvaTro;
 using FenbeTia;
-using SkillSystem;
+using static FenbeTia.SkillSystem;
 
 namespace FenbeTia
 {

@@ -8,12 +8,14 @@ namespace FenbeTia
     /// <summary>
     /// Member order fixes the int values that BuffCategoryComparer uses as hash codes.
     /// </summary>
+#if DUPLICATE_OF_FENBETIACOMMON // the FenbeTiaCommon.cs copy is built
     public enum BuffCategory
     {
         Normal,         // 일반적인 버프 (타입 : 대미지 강화/감소, 방어도 강화/감소 , 받는대미지 강화/감소, 공격 간격 강화/감소, 이동 속도 강화/감소, ...)
         Control,        // 제어 버프 (타입 : 공격 방해, 이동 방해 , ...)
         Dot,            // 지속 대미지/회복 버프 (초당 틱)
     }
+#endif
 
     /// <summary>
     /// Compares categories by value without going through the default enum comparer.
@@ -41,6 +43,7 @@ namespace FenbeTia
         }
     }
 
+#if DUPLICATE_OF_FENBETIACOMMON // the FenbeTiaCommon.cs copy is built
     public enum BuffStackDownType
     {
         TimeElapsed = 0,            // (TimeElapsed) 꺼진시간 만큼 감소
@@ -48,11 +51,13 @@ namespace FenbeTia
         MoveDisable,
         AttackDisable,
     }
+#endif
 
     /// <summary>
     /// Bit flags, so several shader types can be combined with |. Each new member needs its own
     /// unused bit.
     /// </summary>
+#if DUPLICATE_OF_FENBETIACOMMON // the FenbeTiaCommon.cs copy is built
     [Flags]
     public enum ShaderTypeFlagForBuffSystem
     {
@@ -72,6 +77,7 @@ namespace FenbeTia
         ForBomber2 = 1 << 12,
         ForFashionStaff = 1 << 13,
     }
+#endif
 
     public class BehaviourDescBuff : BehaviourDescription
     {

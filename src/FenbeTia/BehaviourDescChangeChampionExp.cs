@@ -1,5 +1,6 @@
 namespace FenbeTia
 {
+#if DUPLICATE_OF_FENBETIACOMMON // the FenbeTiaCommon.cs copy is built
     /// <summary>
     /// Normal is the only member and the zero value, so an unset field reads as Normal.
     /// </summary>
@@ -7,6 +8,7 @@ namespace FenbeTia
     {
         Normal,     // 이벤트로 강제 획득
     }
+#endif
 
     /// <summary>
     /// 챔피언의 Exp 변경

@@ -2,11 +2,13 @@ using Newtonsoft.Json;
 
 namespace FenbeTia
 {
+#if DUPLICATE_OF_FENBETIACOMMON // the FenbeTiaCommon.cs copy is built
     public enum RecoverType
     {
         Heal,                       // 「힐」                         Heal + 틱 (CoolTimeSeconds) 에 특정 확율 회복 (BehaviourDescRecover)
         RemoveHarmfulAndBenificial, // 「버프, 디버프, CC기 제거」      Point의 경우는 Start 시점에. AttackObject는 AttackDesc.BehaviourDescsOnCollision 에 넣기.
     }
+#endif
 
     public class BehaviourDescRecover : BehaviourDescription
     {

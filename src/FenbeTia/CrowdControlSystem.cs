@@ -2,8 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
-using SimpleJSON;
-using SkillSystem;
+using static FenbeTia.SkillSystem;
 
 namespace FenbeTia
 {

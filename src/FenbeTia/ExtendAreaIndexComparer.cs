@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using ObvaTro;
-using ObvaTro.Coroutine;
 using UnityEngine;
 
 namespace FenbeTia

@@ -1,7 +1,6 @@
 using UnityEngine;
 using ObvaTro;
 using ObvaTro.EncryptType;
-using FenbeTia.ResourceModule;
 
 namespace FenbeTia
 {

@@ -1,8 +1,7 @@
 using System;
 using UnityEngine;
 using ObvaTro;
-using UnityEngine.Serialization;
-using ObvaTro.EventEx;
+using static ObvaTro.EventEx;
 
 namespace FenbeTia
 {

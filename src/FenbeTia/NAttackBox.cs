@@ -1,4 +1,4 @@
-using SkillSystem;
+using static FenbeTia.SkillSystem;
 using UnityEngine;
 
 namespace FenbeTia

@@ -6,7 +6,7 @@ using UnityEngine;
 using ObvaTro;
 using ObvaTro.CloudOnce;
 using ObvaTro.ObservableType;
-using ObvaTro.EventEx;
+using static ObvaTro.EventEx;
 
 namespace FenbeTia
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using ObvaTro;
 using UnityEngine;
-using ObvaTro.EventEx;
+using static ObvaTro.EventEx;
 
 
 namespace FenbeTia
@@ -13,7 +13,7 @@ namespace FenbeTia
 	public class NDamageMeter : MonoBehaviour
 	{
 		public static Type<Dictionary<int, UnitDamageMeter>> onContributions = new Type<Dictionary<int, UnitDamageMeter>>();
-		public static Type onClear = new Type();
+		public static EventEx.Type onClear = new EventEx.Type();
 
 		private static float s_fTotalDamage = 0f;
 		private static float s_fTotalHeal = 0f;

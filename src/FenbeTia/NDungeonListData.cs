@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using ObvaTro;
-using ObvaTro.EventEx;
+using static ObvaTro.EventEx;
 using ObvaTro.CloudOnce;
 using ObvaTro.ObservableType;
 

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using ObvaTro;
-using ObvaTro.EventEx;
+using static ObvaTro.EventEx;
 using ObvaTro.CloudOnce;
 using ObvaTro.ObservableType;
 

@@ -4,7 +4,6 @@ namespace FenbeTia
 	using System.Collections.Generic;
 	using Newtonsoft.Json;
 	using ObvaTro;
-	using FenbeTia.MissionSystem;
 
 	//-- 던전, 친구 친구던전
 	public class NDungeonStageData : TableBaseId<int, NDungeonStageData>, IStageData

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using ObvaTro;
-using ObvaTro.EventEx;
+using static ObvaTro.EventEx;
 
 namespace FenbeTia {
 	/// <summary>

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using ObvaTro.EventEx;
+using static ObvaTro.EventEx;
 
 namespace FenbeTia
 {

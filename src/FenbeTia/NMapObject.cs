@@ -1,5 +1,4 @@
 using ObvaTro;
-using ObjectTable;
 using UnityEngine;
 
 namespace FenbeTia

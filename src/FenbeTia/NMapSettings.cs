@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using ObvaTro;
-using ObvaTro.EventEx;
+using static ObvaTro.EventEx;
 
 namespace FenbeTia
 {

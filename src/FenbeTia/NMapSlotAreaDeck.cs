@@ -1,6 +1,6 @@
 using UnityEngine;
 using ObvaTro;
-using ObvaTro.EventEx;
+using static ObvaTro.EventEx;
 
 namespace FenbeTia
 {

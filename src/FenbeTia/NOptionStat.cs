@@ -300,7 +300,7 @@ namespace FenbeTia
         {
             if(argOption.IsUnitOption())
             {
-                List<int> lstUnitIDs = Unit.Unit.GetUnitsInGroup(argUnitGroup);
+                List<int> lstUnitIDs = Unit.GetUnitsInGroup(argUnitGroup);
                 if(lstUnitIDs != null)
                 {
                     foreach(int unitId in lstUnitIDs)

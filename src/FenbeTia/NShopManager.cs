@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using ObvaTro;
-using ObvaTro.EventEx;
+using static ObvaTro.EventEx;
 using ObvaTro.ObservableType;
 using ObvaTro.CloudOnce;
 

@@ -5,7 +5,7 @@ namespace FenbeTia
     using ObvaTro;
     using ObvaTro.EncryptType;
     using ObvaTro.ObservableType;
-    using ObvaTro.EventEx;
+    using static ObvaTro.EventEx;
     using Newtonsoft.Json.Linq;
     using ObvaTro.CloudOnce;
 

@@ -1,6 +1,6 @@
 using ObvaTro;
-using ObvaTro.EventEx;
-using ObvaTro.TimeManager;
+using static ObvaTro.EventEx;
+using static ObvaTro.TimeManager;
 using UnityEngine;
 
 

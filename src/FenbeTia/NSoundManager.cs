@@ -3,7 +3,7 @@ namespace FenbeTia
     using System.Collections.Generic;
     using UnityEngine;
     using ObvaTro;
-    using ObvaTro.EventEx;
+    using static ObvaTro.EventEx;
 
     public class NSoundManager : SoundManager
     {

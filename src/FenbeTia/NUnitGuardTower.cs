@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using ObvaTro;
 using UnityEngine;
-using UnityEngine.Serialization;
 
 namespace FenbeTia
 {

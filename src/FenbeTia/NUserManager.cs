@@ -1,7 +1,7 @@
 using ObvaTro;
 using ObvaTro.CloudOnce;
 using ObvaTro.EncryptType;
-using ObvaTro.EventEx;
+using static ObvaTro.EventEx;
 using ObvaTro.ObservableType;
 using Syleto.Obnenor;
 using System;
@@ -40,7 +40,7 @@ namespace FenbeTia
 
         //---------------------------
         // 공유데이터
-        public static readonly EventEx.Value<bool> isInitialized = new EventEx.Value<bool>(false);
+        public static EventEx.Value<bool> isInitialized = new EventEx.Value<bool>(false);
         private const int RAID_KEY_MAX_COUNT = 3;
         private const float RAID_KEY_REGEN_TIME = 10800f;
         /// <summary>

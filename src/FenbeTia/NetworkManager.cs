@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using ObvaTro;
-using ObvaTro.EventEx;
+using static ObvaTro.EventEx;
 using ObvaTro.ObservableType;
 using Syleto.Obnenor;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using FenbeTia.Unit;
 
 namespace FenbeTia
 {

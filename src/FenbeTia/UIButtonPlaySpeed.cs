@@ -1,6 +1,6 @@
 using ObvaTro;
 using ObvaTro.EncryptType;
-using ObvaTro.EventEx;
+using static ObvaTro.EventEx;
 using ObvaTro.ObservableType;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,5 @@
 using ObvaTro;
-using ObvaTro.EventEx;
+using static ObvaTro.EventEx;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

@@ -1,8 +1,7 @@
 using ObvaTro;
 
-using ObvaTro.EventEx;
+using static ObvaTro.EventEx;
 
-using Syleto.AssetBundle;
 
 
 

@@ -2,9 +2,8 @@ using ObvaTro;
 
 using ObvaTro.CloudOnce;
 
-using ObvaTro.EventEx;
+using static ObvaTro.EventEx;
 
-using Syleto.AssetBundle;
 
 
 using UnityEngine;

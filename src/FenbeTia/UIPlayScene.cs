@@ -1,4 +1,4 @@
-using ObvaTro.EventEx;
+using static ObvaTro.EventEx;
 
 
 using UnityEngine;

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using ObvaTro;
-using ObvaTro.EventEx;
+using static ObvaTro.EventEx;
 
 namespace FenbeTia {
     /// <summary>

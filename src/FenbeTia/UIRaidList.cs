@@ -3,7 +3,7 @@ using Cysharp.Text;
 using UnityEngine;
 
 using ObvaTro;
-using ObvaTro.EventEx;
+using static ObvaTro.EventEx;
 using ObvaTro.ObservableType;
 
 namespace FenbeTia {

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using ObvaTro;
-using ObvaTro.EventEx;
+using static ObvaTro.EventEx;
 using ObvaTro.ObservableType;
 
 namespace FenbeTia {

@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using ObvaTro;
-using ObvaTro.EventEx;
+using static ObvaTro.EventEx;
 using Syleto.Obnenor;
 using UnityEngine.Events;
 

@@ -2,7 +2,7 @@ using UnityEngine;
 using ObvaTro;
 using UnityEngine.UI;
 using ObvaTro.EncryptType;
-using ObvaTro.EventEx;
+using static ObvaTro.EventEx;
 using ObvaTro.ObservableType;
 using System;
 using WebSocketSharp;

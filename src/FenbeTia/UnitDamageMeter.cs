@@ -1,7 +1,7 @@
 using System;
 using ObvaTro;
-using ObvaTro.EventEx;
-using ObvaTro.TimeManager;
+using static ObvaTro.EventEx;
+using static ObvaTro.TimeManager;
 using UnityEngine;
 
 

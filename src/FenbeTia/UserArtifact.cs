@@ -2,7 +2,7 @@ namespace FenbeTia
 {
     using UnityEngine;
     using ObvaTro;
-    using ObvaTro.EventEx;
+    using static ObvaTro.EventEx;
     using ObvaTro.CloudOnce;
 
     // 보물.

@@ -1,6 +1,6 @@
 using System;
 using ObvaTro;
-using ObvaTro.EventEx;
+using static ObvaTro.EventEx;
 using DG.Tweening;
 using Newtonsoft.Json;
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using ObvaTro;
-using ObvaTro.EventEx;
+using static ObvaTro.EventEx;
 
 namespace FenbeTia
 {

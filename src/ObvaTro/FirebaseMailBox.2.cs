@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System;
-using EventEx;
+using static ObvaTro.EventEx;
 
 namespace ObvaTro
 {

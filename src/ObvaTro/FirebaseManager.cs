@@ -1,5 +1,5 @@
 using UnityEngine;
-using EventEx;
+using static ObvaTro.EventEx;
 
 namespace ObvaTro
 {

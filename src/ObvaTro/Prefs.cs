@@ -23,7 +23,7 @@ namespace ObvaTro
 			m_currentValue = defaultValue;
 			m_bInitialized = false;
 		
-			m_onChanged = null;
+			m_onChanged = default;
 		}
 		
 		public string Value
@@ -142,7 +142,7 @@ namespace ObvaTro
 			m_currentValue = defaultValue;
 			m_bInitialized = false;
 		
-			m_onChanged = null;
+			m_onChanged = default;
 		}
 		
 		public T Value

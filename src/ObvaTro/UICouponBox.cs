@@ -2,7 +2,7 @@ using ObvaTro;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using EventEx;
+using static ObvaTro.EventEx;
 
 namespace ObvaTro {
 	/// <summary>

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using EventEx;
+using static ObvaTro.EventEx;
 
 namespace ObvaTro
 {

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using EventEx;
+using static ObvaTro.EventEx;
 
 namespace ObvaTro
 {

@@ -2,7 +2,7 @@
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.Purchasing.Security;
-using EventEx;
+using static ObvaTro.EventEx;
 #endif
 
 namespace ObvaTro
