@@ -1,4 +1,5 @@
 using UnityEngine;
+using ObvaTro;
 using UnityEngine.UI;
 
 /// <summary>

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using UnityEngine;
+using ObvaTro;
 
 namespace FenbeTia
 {
@@ -86,7 +87,7 @@ namespace FenbeTia
 
                         // The grab direction points from the target to the actor or to
                         // arg.Position and is not normalized.
-                        if (data.Target == CcGrabTargetType.Actor)
+                        if (data.Target == CrowdControlDescGrabAirborne.GrabTarget.Actor)
                             arg.Direction = arg.Actor.Tf.transform.position - target.Tf.transform.position;
                         else 
                             arg.Direction = arg.Position - target.Tf.transform.position;

@@ -4,6 +4,7 @@ using System.Linq;
 using FenbeTia;
 
 using UnityEngine;
+using ObvaTro;
 
 namespace FenbeTia
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using UnityEngine;
+using ObvaTro;
 
 namespace FenbeTia
 {
@@ -25,7 +26,7 @@ namespace FenbeTia
         /// On success the table is replaced. On a failed load or parse, an earlier table stays; if
         /// there was none, an empty one is installed, so lookups never see null.
         /// </summary>
-        public static void LoadTable(string fileName, bool argEncrypted)
+        public static void LoadTable(string fileName, bool argEncrypted = false)
         {
             string loadString = NResourceManager.LoadFileFromResources(fileName, argEncrypted);
             if (string.IsNullOrEmpty(loadString)) {
@@ -83,7 +84,7 @@ namespace FenbeTia
             return table;
         }
 
-        public static void LoadTable(string fileName, bool argEncrypted)
+        public static void LoadTable(string fileName, bool argEncrypted = false)
         {
             string loadString = NResourceManager.LoadFileFromResources(fileName, argEncrypted);
             if (string.IsNullOrEmpty(loadString)) {

@@ -88,7 +88,7 @@ namespace FenbeTia
 						// has no periodic action.
 						_actionTickCount = NGameController.GetGameControlTick(Description.ActionTickSeconds);
 					}
-					if (Description.ShaderType != ShaderTypeFlag.None)
+					if (Description.ShaderType != ShaderTypeFlagForBuffSystem.None)
 					{
 						Target.ShaderSystem.TryChangeShader(Description.ShaderType);
 					}
@@ -168,7 +168,7 @@ namespace FenbeTia
 				StackCount -= all ? StackCount : 1;
 				if (StackCount == 0)
 				{
-					if (currentStack != 0 && Description.ShaderType != ShaderTypeFlag.None)
+					if (currentStack != 0 && Description.ShaderType != ShaderTypeFlagForBuffSystem.None)
 					{
 						Target.ShaderSystem.TryRemoveShader(Description.ShaderType);
 					}
@@ -200,7 +200,7 @@ namespace FenbeTia
 				{
 					return false;
 				}
-				if (StackCount != 0 && Description.ShaderType != ShaderTypeFlag.None)
+				if (StackCount != 0 && Description.ShaderType != ShaderTypeFlagForBuffSystem.None)
 				{
 					Target.ShaderSystem.TryRemoveShader(Description.ShaderType);
 				}

@@ -51,6 +51,7 @@ namespace FenbeTia
 			Airborne, //AIRBORNE 애니메이션만 사용가능
 			KnockBackAirborne, // KnockBackAirborne
 			Pause, //모든 애니메이션 일시정지
+			None = Allow,
 		}
 
 		public enum RemoveCategory

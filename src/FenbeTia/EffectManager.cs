@@ -20,7 +20,7 @@ namespace FenbeTia
 
 
 
-		public static void ShowEffectAsync(string path, Vector3 position, float duration, float delaySeconds = 0)
+		public static void ShowEffectAsync(string path, Vector3 position, float duration = 0.5f, float delaySeconds = 0)
 		{
 			SceneBase.ReqStartCoroutine(ProcessShowEffect(path, position, duration, delaySeconds));
 		}
@@ -50,7 +50,7 @@ namespace FenbeTia
 			callBackTimer.StartTimer(duration, (effectTf) => { NPoolManager.DespawnEffect(effectTf); });
 		}
 
-		public static void AttachEffect(string path, Transform parentTf, Vector3 localPosition, float duration)
+		public static void AttachEffect(string path, Transform parentTf, Vector3 localPosition = default, float duration = 3.0f)
 		{
 			SceneBase.ReqStartCoroutine(ProcessAttachEffect(path, parentTf, localPosition, duration));
 		}

@@ -11,7 +11,9 @@ namespace FenbeTia
 		Preparing,			// 클라 서버 동기화 대기 (서버 연결시)
 		BattleReady,		// 전투 준비중(카운트다운)
 		BattleStarted,		// 전투중
-		BattleFinished		// 전투 끝
+		BattleFinished,		// 전투 끝
+		Title,
+		NONE = None,
 	}
 
 	public interface IUserUnit
@@ -24,7 +26,9 @@ namespace FenbeTia
 	{
 		None,
 		PlayerLeft,
-		PlayerRight
+		PlayerRight,
+		EnemyRight = PlayerRight,
+		InvaderRight = PlayerRight,
 	}
 
 	public enum LOBBY_MODE
@@ -554,6 +558,7 @@ namespace FenbeTia
 		/// All is 3, meaning both sides.
 		/// </summary>
 		All = Enemy | Ally,
+		Opponent = Enemy,
 	}
 
 	public enum TargetOrderType
@@ -601,6 +606,7 @@ namespace FenbeTia
 		ARTIFACT,
 
 		COUNT,
+		BATTLE = HERO,
 	}
 
 	public enum SHOP_TAB
@@ -649,6 +655,7 @@ namespace FenbeTia
 
 		GEM = 99,
 		CASH = 100,
+		AD = WATCH_AD,
 	}
 
 	public enum STAGE_TYPE
@@ -684,6 +691,7 @@ namespace FenbeTia
 		Position,
 		Direction,
 		Curve,
+		Stop,
 	};
 
 	public enum ParentType
@@ -815,6 +823,7 @@ namespace FenbeTia
 		SceneReady,
 		StageLoading,
 		StageReady,
+		InitialState = None,
 	}
 
 	public enum CameraShakeType
@@ -831,7 +840,8 @@ namespace FenbeTia
 
 		Box,
 		Sphere,
-		Chain
+		Chain,
+		Infinity,
 	}
 
 	public enum HitCategory
@@ -1003,6 +1013,8 @@ namespace FenbeTia
 		NORMAL,
 		DAILY,
 		ACCOUNT,
+		NONE = NORMAL,
+		NOT_BUY = NORMAL,
 	}
 
 	public enum CONDITION_TYPE
@@ -1040,6 +1052,7 @@ namespace FenbeTia
 	{
 		MAX_LEVEL,
 		CAPACITY_LIMIT,
+		NONE = MAX_LEVEL,
 	}
 
 	public enum EQUIP_ERROR

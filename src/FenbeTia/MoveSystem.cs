@@ -1,6 +1,7 @@
 using System;
 using DG.Tweening;
 using UnityEngine;
+using ObvaTro;
 using Object = UnityEngine.Object;
 
 

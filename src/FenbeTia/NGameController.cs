@@ -418,7 +418,7 @@ namespace FenbeTia
 			get { return currentStage is Stage; }
 		}
 
-		static EncryptType.EncDouble s_stageDropGold = default(EncryptType.EncDouble);
+		static ObvaTro.EncryptType.EncDouble s_stageDropGold = default(ObvaTro.EncryptType.EncDouble);
 
 		public static void ReqStartWave()
 		{

@@ -129,7 +129,7 @@ namespace FenbeTia {
 		/// <summary>
 		/// 현재 재화로 구매 가능 여부. 가능성여부 무관. argNotice:TRUE, 불가능한 경우 콜백함수 호출
 		/// </summary>
-		public static bool IsPurchasableNow(NShopData argProduct, int argAmount, bool argNotice = false)
+		public static bool IsPurchasableNow(NShopData argProduct, int argAmount = 1, bool argNotice = false)
 		{
 			if(!IsPurchasable(argProduct, argAmount, argNotice))
 				return false;

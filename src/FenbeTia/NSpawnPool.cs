@@ -2,6 +2,7 @@ namespace FenbeTia {
 	using System.Collections.Generic;
 
 	using UnityEngine;
+using ObvaTro;
 
 
 	/// <summary>

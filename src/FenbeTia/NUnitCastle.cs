@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using ObvaTro;
 
 namespace FenbeTia
 {
@@ -189,11 +190,11 @@ namespace FenbeTia
             // amount and then calls ResetHp.
             if (argOption == STAT_OPTION.CASTLE_MAX_HP)
             {
-                ApplyStatOptionToStatus(argOption, argValue, StatusType.MaxHp, isPercentOption: true);
+                ApplyStatOptionToStatus(argOption, argValue, StatusType.MaxHp, argIsRate: true);
             }
             else if (argOption == STAT_OPTION.CASTLE_MAX_HP_ADD)
             {
-                ApplyStatOptionToStatus(argOption, argValue, StatusType.MaxHp, isPercentOption: false);
+                ApplyStatOptionToStatus(argOption, argValue, StatusType.MaxHp, argIsRate: false);
                 ResetHp();
             }
         }

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
 using UnityEngine;
+using ObvaTro;
 using UnityEngine.UI;
 
 namespace FenbeTia
@@ -1109,7 +1110,7 @@ namespace FenbeTia
             }
         }
 
-        public virtual void OnDespawn(bool despawnedBySkill, float gainedManaPercent = 0.0f)
+        public virtual void OnDespawn(bool despawnedBySkill = false, float gainedManaPercent = 0.0f)
         {
             NGameController.onBattleFinished.Delete(OnBattleFinished);
             ShaderSystem.TryRemoveShader(ShaderTypeFlag.Default);
@@ -2409,7 +2410,7 @@ namespace FenbeTia
 
         #region Animation
 
-        protected void SetAnimationMoveType(bool forceSet)
+        protected void SetAnimationMoveType(bool forceSet = false)
         {
             if (MoveSystem == null)
             {
@@ -3066,7 +3067,7 @@ namespace FenbeTia
             ShaderSystem.TryRemoveShader(ShaderTypeFlag.Hit);
         }
 
-        public void UpdateHp(float diffHp, SkillSystem.Argument argSkillArg)
+        public void UpdateHp(float diffHp, SkillSystem.Argument argSkillArg = null)
         {
             int sourceId = -1;
             var skillActionType = SkillActionType.None;

@@ -67,7 +67,7 @@ namespace FenbeTia
             }
         }
 
-        public override void OnDespawn(bool despawnedBySkill, float gainedManaPercent = 0)
+        public override void OnDespawn(bool despawnedBySkill = false, float gainedManaPercent = 0)
         {
             base.OnDespawn(despawnedBySkill, gainedManaPercent);
 

@@ -702,7 +702,7 @@ namespace FenbeTia
         /// resolved by recursion, and only the resolved rewards are recorded. A type not listed
         /// here does nothing.
         /// </summary>
-        public static void ApplyReward(RewardData argRewardData, List<RewardData> argAppliedRewards, List<UserEquipItem> argAppliedItems, string argLog = null)
+        public static void ApplyReward(RewardData argRewardData, List<RewardData> argAppliedRewards, List<UserEquipItem> argAppliedItems = null, string argLog = null)
         {
             if (argRewardData.type == REWARD_TYPE.CURRENCY)
             {

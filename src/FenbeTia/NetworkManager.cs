@@ -15,7 +15,7 @@ namespace FenbeTia
 		public static Type<System.Exception, string> onError = new Type<System.Exception, string>();
 
 		public static Type<SendMessage[]> onConnectFailed = new Type<SendMessage[]>();
-		const string SERVER_URL = "ws://203.0.113.10:10180";
+		static string SERVER_URL { get { return System.Environment.GetEnvironmentVariable("FENBETIA_SERVER_URL") ?? "ws://203.0.113.10:10180"; } }
 		int m_iRetryConnectCount = 0;
 		float m_fNextRetryConnectTime = 0f;
 		static WebSocket s_ws = null;
@@ -67,7 +67,7 @@ namespace FenbeTia
 			if (s_ws == null || s_ws.ReadyState == WebSocketState.Open)
 				return false;
 			
-			s_ws.ConnectAsync ();
+			System.Threading.ThreadPool.QueueUserWorkItem (_ => s_ws.Connect ()); // the async calls of WebSocketSharp throw on .NET (no BeginInvoke)
 			return true;
 		}
 
@@ -79,7 +79,7 @@ namespace FenbeTia
 			if (s_ws.ReadyState != WebSocketState.Closed
 			    && s_ws.ReadyState != WebSocketState.Closing)
 			{
-				s_ws.CloseAsync ();
+				System.Threading.ThreadPool.QueueUserWorkItem (_ => s_ws.Close ());
 			}
 		}
 
@@ -92,7 +92,7 @@ namespace FenbeTia
 				return false;
 
 			waitingSendResult.value++;
-			s_ws.SendAsync (szMessage, SendResult);
+			s_ws.Send (szMessage); SendResult (true);
 
 			DebugEmpty.LogFormat("Send({0})", szMessage);
 
@@ -216,7 +216,7 @@ namespace FenbeTia
 				//send
 				waitingSendResult.value++;
 				string szMessage = sendMessage.GetMessage();
-				s_ws.SendAsync(szMessage, SendResult);
+				s_ws.Send(szMessage); SendResult(true);
 				s_sendedMessages[sendMessage.actionName] = sendMessage;
 				DebugEmpty.LogFormat("ProcessSendQueue.Send({0})", szMessage);
 			}

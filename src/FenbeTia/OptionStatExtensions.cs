@@ -15,7 +15,7 @@ namespace FenbeTia
 		/// <summary>
 		/// Deck types without a case map to STAT_OPTION.NONE, and so does GetDamageAddOption.
 		/// </summary>
-		public static STAT_OPTION GetDamageRateOption ( DECK_TYPE argDeckType )
+		public static STAT_OPTION GetDamageRateOption ( this DECK_TYPE argDeckType )
 		{
 			switch ( argDeckType )
 			{
@@ -27,7 +27,7 @@ namespace FenbeTia
 			return STAT_OPTION.NONE;
 		}
 
-		public static STAT_OPTION GetDamageAddOption ( DECK_TYPE argDeckType )
+		public static STAT_OPTION GetDamageAddOption ( this DECK_TYPE argDeckType )
 		{
 			switch ( argDeckType )
 			{
@@ -39,7 +39,7 @@ namespace FenbeTia
 			return STAT_OPTION.NONE;
 		}
 
-		public static string GetOptionDescription ( string argFormat, List<NOptionStat> argOptions, int argLevel )
+		public static string GetOptionDescription ( this string argFormat, List<NOptionStat> argOptions, int argLevel )
 		{
 			string strOption = string.Empty;
 			if ( argOptions != null && argOptions.Count > 0 )
@@ -81,7 +81,7 @@ namespace FenbeTia
 			source.SetLocalizedText( GetOptionDescription(argFormat, argOptions, argLevel) );
 		}
 
-        public static string GetOptionDescription(List<NOptionStat> argOptions, int argLevel)
+        public static string GetOptionDescription(this List<NOptionStat> argOptions, int argLevel)
         {
 	        string strOption = string.Empty;
 			if ( argOptions != null && argOptions.Count > 0 )
@@ -100,7 +100,7 @@ namespace FenbeTia
 	        return strOption;
         }
 
-		public static string GetOptionDescription( List<int> argOptions, int argLevel )
+		public static string GetOptionDescription( this List<int> argOptions, int argLevel )
         {
 	        string strOption = string.Empty;
 			if ( argOptions != null && argOptions.Count > 0 )

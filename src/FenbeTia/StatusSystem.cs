@@ -3,6 +3,7 @@ namespace FenbeTia
 	using System;
 	using System.Linq;
 	using System.Collections.Generic;
+	using ObvaTro;
 
 	/// <summary>
 	/// Keeps a unit's stat layers per StatusType: flat and rate values by category, and flat and

@@ -46,7 +46,7 @@ namespace FenbeTia
             while (true)
             {
                 NUnitObject target = TargetingHelper.GetClosestTargetToPosition_op(_candidateList, pos,
-                    minValue: float.MinValue, maxValue: minDist);
+                    minimunSqrDistance: float.MinValue, maximunSqrDistance: minDist);
         
                 if (target == null) break;
         

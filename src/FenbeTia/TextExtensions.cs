@@ -56,6 +56,9 @@ namespace FenbeTia
 		/// <summary> 성 레벨 텍스트 형식으로 반환 </summary>
 		public static string	GetCastleLevelText( this int argLevel )	{	return string.Format( StringLocalizer.GetLocalizedString( CASTLE_LEVEL_FORMAT ), argLevel );	}
 		
+		/// <summary> 텍스트 ID 를 현재 언어로 </summary>
+		public static string	GetLocalizedString( this string argTextID )	{	return StringLocalizer.GetLocalizedString( argTextID );	}
+		
 		/// <summary> 레벨에 맞는 텍스트 설정 </summary>
 		public static void		SetLevelText( this Text source, int argLevel )		{	if( source == null ) return;	source.SetLocalizedTextFormat( argLevel.ToString(), LEVEL_FORMAT );	}
 		

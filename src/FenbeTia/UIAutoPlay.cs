@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using ObvaTro;
+using ObvaTro.ObservableType;
 
 namespace FenbeTia
 {

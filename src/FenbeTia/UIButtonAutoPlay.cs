@@ -1,5 +1,6 @@
 using UnityEngine;
 using ObvaTro;
+using ObvaTro.ObservableType;
 
 namespace FenbeTia
 {

@@ -1,4 +1,5 @@
 using ObvaTro;
+using ObvaTro.ObservableType;
 
 namespace FenbeTia
 {

@@ -1,4 +1,5 @@
 using ObvaTro;
+using ObvaTro.ObservableType;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

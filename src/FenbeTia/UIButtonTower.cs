@@ -1,4 +1,5 @@
 using ObvaTro;
+using ObvaTro.ObservableType;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -109,7 +109,7 @@ namespace FenbeTia
 			SetUpgrade(argUserConquest.level);
 		}
 
-		void OnUserStageProgress(ObservableType.ObEncInt argStageProgress)
+		void OnUserStageProgress(ObvaTro.ObservableType.ObEncInt argStageProgress)
 		{
 			m_iStageProgress = argStageProgress;
 			UpdateIndicator();

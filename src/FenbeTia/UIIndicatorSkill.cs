@@ -66,13 +66,13 @@ namespace FenbeTia
 			UpdateCount(nCount);
 		}
 
-		private void OnPlayerLevel(ObservableType.ObEncInt argPlayerLevel)
+		private void OnPlayerLevel(ObvaTro.ObservableType.ObEncInt argPlayerLevel)
 		{
 			m_iPlayerLevel = argPlayerLevel;
 			ApplyCount();
 		}
 
-		private void OnUserSP(ObservableType.ObEncInt argSP)
+		private void OnUserSP(ObvaTro.ObservableType.ObEncInt argSP)
 		{
 			m_iSkillPoint = argSP;
 			ApplyCount();

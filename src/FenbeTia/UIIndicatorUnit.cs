@@ -182,7 +182,7 @@ namespace FenbeTia
 				ApplyCount();
 		}
 
-		private void OnCurrentStage(ObservableType.ObEncInt argStageNo)
+		private void OnCurrentStage(ObvaTro.ObservableType.ObEncInt argStageNo)
 		{
 			m_iCurrentStage = argStageNo;
 			ApplyCount();

@@ -329,7 +329,7 @@ namespace FenbeTia
 			UpdateItemSpace();
 		}
 
-		private void OnMaxEquipItemCount(ObservableType.ObEncInt argCount)
+		private void OnMaxEquipItemCount(ObvaTro.ObservableType.ObEncInt argCount)
 		{
 			UpdateItemSpace();
 		}

@@ -29,10 +29,10 @@ namespace FenbeTia
             NSoundManager.ReqPlayEffectSolo(m_szOpenAudioSfx);
         }
 
-        private void OnArcherLevel(ObservableType.ObEncInt argLevel)
+        private void OnArcherLevel(ObvaTro.ObservableType.ObEncInt argLevel)
         {
             // Level changes before the scene reaches READY show no popup.
-            if (PlayScene.sceneState < eSceneState.READY)
+            if (PlayScene.sceneState < SceneState.SceneReady)
             {
                 return;
             }
@@ -114,9 +114,9 @@ namespace FenbeTia
             NSoundManager.ReqPlayEffectSolo(m_szOpenAudioSfx);
         }
 
-        private void OnCastleLevel(ObservableType.ObEncInt argLevel)
+        private void OnCastleLevel(ObvaTro.ObservableType.ObEncInt argLevel)
         {
-            if (PlayScene.sceneState < eSceneState.READY)
+            if (PlayScene.sceneState < SceneState.SceneReady)
             {
                 return;
             }

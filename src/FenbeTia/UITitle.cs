@@ -141,7 +141,7 @@ namespace FenbeTia
 		{
 			// Opens itself at startup only while the play scene is still initializing.
 			// onSceneReady closes it again.
-			if (PlayScene.sceneState == SCENE_STATE.INITIALIZING)
+			if (PlayScene.sceneState == SceneState.None)
 			{
 				NSoundManager.ReqPlayMusic(m_szBGM);
 				m_objCloudBackup.SafeSetActive(false);

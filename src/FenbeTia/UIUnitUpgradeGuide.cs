@@ -1,5 +1,6 @@
 #region System
 using ObvaTro;
+using ObvaTro.ObservableType;
 #endregion // System
 #region Unity
 using UnityEngine;

@@ -26,7 +26,7 @@ namespace FenbeTia
 		/// <summary>
 		/// The layer defaults to the team's layer.
 		/// </summary>
-		public static NUnitObject SpawnUnit(int argUnitID, TeamSide argTeam, int argLevel, Transform argParentTf, float argModelOffsetPosY)
+		public static NUnitObject SpawnUnit(int argUnitID, TeamSide argTeam, int argLevel, Transform argParentTf, float argModelOffsetPosY = 0f)
 		{
 			return SpawnUnit(argUnitID, argTeam.GetLayer(), argTeam, argLevel, argParentTf, argModelOffsetPosY);
 		}
@@ -38,7 +38,7 @@ namespace FenbeTia
 			return SpawnUnit(unitData, argLayer, argTeam, argLevel, argParentTf, argModelOffsetPosY);
 		}
 
-		public static NUnitObject SpawnUnit(Unit argUnitData, TeamSide argTeam, int argLevel, Transform argParentTf, float argModelOffsetPosY)
+		public static NUnitObject SpawnUnit(Unit argUnitData, TeamSide argTeam, int argLevel, Transform argParentTf, float argModelOffsetPosY = 0f)
 		{
 			return SpawnUnit(argUnitData, argTeam.GetLayer(), argTeam, argLevel, argParentTf, argModelOffsetPosY);
 		}

@@ -76,7 +76,7 @@ namespace ObvaTro
 		{
 			switch ( argLanguage )
 			{
-				case StringLocalizer.LANGUAGE.KOR:
+				case StringLocalizer.LANGUAGE.KOREAN:
 					return kor;
 			}
 

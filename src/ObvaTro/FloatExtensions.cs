@@ -68,7 +68,7 @@ namespace ObvaTro
 			return ToText(iDays, iHours, iMinutes, fSeconds, format);
 		}
 
-		public static string ToText(int iDays, int iHours, int iMinutes, float fSeconds, TimeFormat format = null)
+		public static string ToText(this int iDays, int iHours, int iMinutes, float fSeconds, TimeFormat format = null)
 		{
 			if (format == null)
 			{

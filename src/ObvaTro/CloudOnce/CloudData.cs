@@ -31,7 +31,7 @@ namespace ObvaTro.CloudOnce
 		//=============================================
 		// public
 		//=============================================
-		public CloudData(string key, PersistenceType type, T newValue, T defaultValue) : base(key, type, newValue, defaultValue)
+		public CloudData(string key, PersistenceType type = PersistenceType.Latest, T newValue = default, T defaultValue = default) : base(key, type, newValue, defaultValue)
 		{
 			if (isInitialized == false)
 			{

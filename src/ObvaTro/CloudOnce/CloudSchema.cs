@@ -39,7 +39,7 @@ namespace ObvaTro.CloudOnce
   #region 시간
   public class CloudValueDateTime : CloudValueType<DateTime>
   {
-    public CloudValueDateTime(string key, PersistenceType type, DateTime value, DateTime defaultValue) : base(key, type, value, defaultValue, PushLocalDateTime, PullLocalDateTime)
+    public CloudValueDateTime(string key, PersistenceType type, DateTime value, DateTime defaultValue = default) : base(key, type, value, defaultValue, PushLocalDateTime, PullLocalDateTime)
     {
     }
 
@@ -89,7 +89,7 @@ namespace ObvaTro.CloudOnce
   [Serializable]
   public class CloudObEncBool : CloudObservableValue<bool, ObvaTro.EncryptType.EncBool, ObservableType.ObEncBool>
   {
-    public CloudObEncBool(string key, PersistenceType type, bool value, bool defaultValue) : base(key, type, value, defaultValue, EncryptPrefs.SetBool, EncryptPrefs.GetBool)
+    public CloudObEncBool(string key, PersistenceType type, bool value, bool defaultValue = default) : base(key, type, value, defaultValue, EncryptPrefs.SetBool, EncryptPrefs.GetBool)
     {
     }
   }
@@ -97,7 +97,7 @@ namespace ObvaTro.CloudOnce
   [Serializable]
   public class CloudObEncInt : CloudObservableValue<int, ObvaTro.EncryptType.EncInt, ObservableType.ObEncInt>
   {
-    public CloudObEncInt(string key, PersistenceType type, int value, int defaultValue) : base(key, type, value, defaultValue, EncryptPrefs.SetInt, EncryptPrefs.GetInt)
+    public CloudObEncInt(string key, PersistenceType type, int value, int defaultValue = default) : base(key, type, value, defaultValue, EncryptPrefs.SetInt, EncryptPrefs.GetInt)
     {
     }
   }
@@ -105,7 +105,7 @@ namespace ObvaTro.CloudOnce
   [Serializable]
   public class CloudObEncFloat : CloudObservableValue<float, ObvaTro.EncryptType.EncFloat, ObservableType.ObEncFloat>
   {
-    public CloudObEncFloat(string key, PersistenceType type, float value, float defaultValue) : base(key, type, value, defaultValue, EncryptPrefs.SetFloat, EncryptPrefs.GetFloat)
+    public CloudObEncFloat(string key, PersistenceType type, float value, float defaultValue = default) : base(key, type, value, defaultValue, EncryptPrefs.SetFloat, EncryptPrefs.GetFloat)
     {
     }
   }
@@ -113,7 +113,7 @@ namespace ObvaTro.CloudOnce
   [Serializable]
   public class CloudObEncLong : CloudObservableValue<Int64, ObvaTro.EncryptType.EncLong, ObservableType.ObEncLong>
   {
-    public CloudObEncLong(string key, PersistenceType type, Int64 value, Int64 defaultValue) : base(key, type, value, defaultValue, EncryptPrefs.SetLong, EncryptPrefs.GetLong)
+    public CloudObEncLong(string key, PersistenceType type, Int64 value, Int64 defaultValue = default) : base(key, type, value, defaultValue, EncryptPrefs.SetLong, EncryptPrefs.GetLong)
     {
     }
   }
@@ -121,7 +121,7 @@ namespace ObvaTro.CloudOnce
   [Serializable]
   public class CloudObEncDouble : CloudObservableValue<double, ObvaTro.EncryptType.EncDouble, ObservableType.ObEncDouble>
   {
-    public CloudObEncDouble(string key, PersistenceType type, Int64 value, double defaultValue) : base(key, type, value, defaultValue, EncryptPrefs.SetDouble, EncryptPrefs.GetDouble) { }
+    public CloudObEncDouble(string key, PersistenceType type, double value, double defaultValue = default) : base(key, type, value, defaultValue, EncryptPrefs.SetDouble, EncryptPrefs.GetDouble) { }
   }
   #endregion
   
