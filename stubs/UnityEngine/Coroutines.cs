@@ -15,7 +15,7 @@ namespace UnityEngine
 		internal readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
 		internal object m_wait;
 		internal int m_waitFrame, m_waitFixed;
-		internal float m_until;
+		internal double m_until;
 		internal bool m_done;
 		internal List<Coroutine> m_waiters;
 		internal Coroutine() { }

@@ -50,6 +50,7 @@ namespace UnityEngine
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type type)
 		{
+			if (m_destroyed) return null;
 			foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
 				foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
 					if (t != null && GetComponent(t) == null) AddComponent(t);
@@ -65,10 +66,27 @@ namespace UnityEngine
 				return rt;
 			}
 			var c = (Component)Activator.CreateInstance(type, true);
+			FillSerialized(c, 0);
 			c.Attach(this);
 			m_components.Add(c);
 			if (m_live) StandIn.ComponentAdded(c);
 			return c;
+		}
+
+		// As a component made in the editor: its serialized arrays, lists, events and [Serializable] classes are never null.
+		static void FillSerialized(object o, int depth)
+		{
+			if (depth > 3 || o.GetType().Assembly == typeof(Object).Assembly) return;
+			foreach (var f in Object.SerializedFields(o.GetType()))
+			{
+				Type t = f.FieldType;
+				if (f.GetValue(o) != null || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || t.IsValueType || t.IsAbstract || t.IsInterface) continue;
+				object v = t.IsArray ? Array.CreateInstance(t.GetElementType(), 0)
+					: t.IsSerializable && t.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(t) : null;
+				if (v == null) continue;
+				f.SetValue(o, v);
+				if (!t.IsArray && t.Assembly != typeof(Object).Assembly) FillSerialized(v, depth + 1);
+			}
 		}
 
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
@@ -115,14 +133,14 @@ namespace UnityEngine
 		{
 			string[] parts = name.Trim('/').Split('/');
 			foreach (GameObject go in StandIn.s_objects.ToArray())
-				if (go.m_transform.parent == null && go.name == parts[0] && go.activeInHierarchy)
+				if (!go.m_destroyed && go.m_transform.parent == null && go.name == parts[0] && go.activeInHierarchy)
 				{
 					if (parts.Length == 1) return go;
 					Transform t = go.m_transform.Find(string.Join("/", parts, 1, parts.Length - 1));
 					if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
 				}
 			foreach (GameObject go in StandIn.s_objects.ToArray())
-				if (parts.Length == 1 && go.name == name && go.activeInHierarchy) return go;
+				if (!go.m_destroyed && parts.Length == 1 && go.name == name && go.activeInHierarchy) return go;
 			return null;
 		}
 	}

@@ -67,7 +67,6 @@ namespace UnityEngine.Networking
 			responseCode = code;
 			error = err;
 			result = err == null ? Result.Success : code > 0 ? Result.ProtocolError : Result.ConnectionError;
-			if (err != null) Debug.LogWarning("UnityWebRequest " + method + " " + url + ": " + err);
 			op.Complete();
 			return op;
 		}
@@ -145,7 +144,6 @@ namespace UnityEngine
 			int code; string err;
 			m_bytes = Networking.UnityWebRequest.Send(url, postData == null ? "GET" : "POST", postData, "application/x-www-form-urlencoded", headers, 0, out code, out err);
 			error = err;
-			if (err != null) Debug.LogWarning("WWW " + url + ": " + err);
 		}
 
 		public string url { get; private set; }

@@ -59,6 +59,7 @@ namespace UnityEngine
 				if (pair.Key is Component c && !(c is Transform)) CopyFields(c, pair.Value, map, 0);
 			clone.name = srcGo.name + "(Clone)";
 			Transform t = clone.transform;
+			if (parent == null || worldStays) { t.position = srcGo.transform.position; t.rotation = srcGo.transform.rotation; }
 			if (parent != null) t.SetParent(parent, worldStays);
 			if (pose != null) { t.position = pose.Item1; t.rotation = pose.Item2; }
 			if (!StandIn.s_buildingPrefab) StandIn.Spawn(clone);

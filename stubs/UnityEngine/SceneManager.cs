@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.SceneManagement (the Unity engine is not available here): scenes are builders that the host
 // registers (SceneManager.RegisterScene); the build index is the order of registration (0 = title). Loading a scene
-// destroys the objects of the current scene (not the DontDestroyOnLoad ones) and runs the builder.
+// destroys the objects of the current scene (not the DontDestroyOnLoad ones) and runs the builder; the new objects get
+// Awake/OnEnable once the builder has returned, as the objects of a loaded scene do.
 using System;
 using System.Collections.Generic;
 
@@ -79,8 +80,7 @@ namespace UnityEngine.SceneManagement
 				s_active = index;
 				Time.s_levelLoadTime = Time.s_time;
 			}
-			try { if (s_builders[index] != null) s_builders[index](); }
-			catch (Exception e) { Debug.LogException(e); }
+			if (s_builders[index] != null) StandIn.BuildScene(s_builders[index]);
 		}
 
 		internal static void ResetState() { s_names.Clear(); s_builders.Clear(); s_pending.Clear(); s_active = 0; }

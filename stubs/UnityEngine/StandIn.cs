@@ -23,8 +23,8 @@ namespace UnityEngine
 		static readonly List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
 		static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
 		static readonly List<KeyValuePair<Object, float>> s_destroyQueue = new List<KeyValuePair<Object, float>>();
-		static readonly Dictionary<string, Func<GameObject>> s_prefabBuilders = new Dictionary<string, Func<GameObject>>();
-		static readonly Dictionary<string, GameObject> s_prefabs = new Dictionary<string, GameObject>();
+		static readonly Dictionary<string, Func<GameObject>> s_prefabBuilders = new Dictionary<string, Func<GameObject>>(StringComparer.OrdinalIgnoreCase);
+		static readonly Dictionary<string, GameObject> s_prefabs = new Dictionary<string, GameObject>(StringComparer.OrdinalIgnoreCase);
 		static bool s_inFrame, s_quitDone;
 		static int s_fixedStep;
 		internal static bool inFrame { get { return s_inFrame; } }
@@ -89,12 +89,13 @@ namespace UnityEngine
 			foreach (GameObject go in s_objects.ToArray()) if (!go.m_destroyed && go.transform.parent == null) DestroyNow(go);
 			s_objects.Clear(); s_behaviours.Clear(); s_coroutines.Clear(); s_destroyQueue.Clear();
 			s_prefabBuilders.Clear(); s_prefabs.Clear();
-			s_fixedStep = 0; s_quitDone = false;
+			s_fixedStep = 0; s_quitDone = false; s_deferred = null;
 			Time.ResetState();
 			Application.ResetState();
 			SceneManager.ResetState();
 			PlayerPrefs.ResetCache();
 			Resources.ClearCache();
+			DG.Tweening.DOTween.KillAll();
 		}
 
 		/// <summary>Sends OnApplicationFocus(!paused) and OnApplicationPause(paused), as when the app leaves or returns to the foreground.</summary>
@@ -108,6 +109,7 @@ namespace UnityEngine
 		/// <summary>Lets Resources.Load(path) return a prefab: build runs once, its objects stay out of the scene until instantiated.</summary>
 		public static void RegisterPrefab(string path, Func<GameObject> build)
 		{
+			path = path.Replace('\\', '/').Trim('/');
 			s_prefabBuilders[path] = build;
 			s_prefabs.Remove(path);
 		}
@@ -121,6 +123,7 @@ namespace UnityEngine
 			bool was = s_buildingPrefab;
 			s_buildingPrefab = true;
 			try { go = build(); }
+			catch (Exception e) { Debug.LogException(e); go = null; }
 			finally { s_buildingPrefab = was; }
 			if (go != null) s_prefabs[path] = go;
 			return go;
@@ -173,7 +176,8 @@ namespace UnityEngine
 		internal static void Spawn(GameObject root)
 		{
 			MarkLive(root);
-			if (root.activeInHierarchy) SetTreeActive(root, true);
+			if (s_deferred != null) s_deferred.AddRange(root.GetComponentsInChildren<Component>(true));
+			else if (root.activeInHierarchy) SetTreeActive(root, true);
 		}
 		static void MarkLive(GameObject go)
 		{
@@ -187,7 +191,26 @@ namespace UnityEngine
 		internal static void ComponentAdded(Component c)
 		{
 			if (c is MonoBehaviour mb) s_behaviours.Add(mb);
-			if (c.gameObject.activeInHierarchy) c.SI_Activate();
+			if (s_deferred != null) s_deferred.Add(c);
+			else if (c.gameObject.activeInHierarchy) c.SI_Activate();
+		}
+
+		// Runs a scene builder the way Unity loads a scene: the components it adds get Awake/OnEnable only once the
+		// whole scene stands, so an Awake finds the components added after its own.
+		static List<Component> s_deferred;
+		internal static void BuildScene(Action build)
+		{
+			List<Component> outer = s_deferred;
+			s_deferred = new List<Component>();
+			try { build(); }
+			catch (Exception e) { Debug.LogException(e); }
+			finally
+			{
+				List<Component> added = s_deferred;
+				s_deferred = outer;
+				if (outer != null) outer.AddRange(added);
+				else foreach (Component c in added) if (!c.m_destroyed && c.gameObject.m_live && c.gameObject.activeInHierarchy) c.SI_Activate();
+			}
 		}
 
 		internal static void SetTreeActive(GameObject go, bool active)
@@ -282,7 +305,7 @@ namespace UnityEngine
 				co.m_wait = y;
 				co.m_waitFrame = Time.frameCount;
 				co.m_waitFixed = s_fixedStep;
-				if (y is WaitForSeconds ws) co.m_until = (float)Time.s_time + ws.m_Seconds;
+				if (y is WaitForSeconds ws) co.m_until = Time.s_time + ws.m_Seconds;
 				else if (y is Coroutine other)
 				{
 					if (other.m_done) co.m_wait = null;
