@@ -1,9 +1,10 @@
 // The start program: does Unity's part and no more. Starts the game server stand-in on loopback and points the game
 // at it, loads the title scene, runs the frame loop, taps start once it shows, and prints the log and a summary.
-// Usage: dotnet run --project host [frames]   (default 900 frames = 30 s of game time; the save: env FENBETIA_DATA or <bin>/save)
+// Usage: dotnet run --project host [frames] [--music]   (default 900 frames = 30 s of game time; the save: env FENBETIA_DATA or <bin>/save)
 using System;
 using System.Collections.Generic;
 using FenbeTia;
+using Syleto.Obnenor;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -13,14 +14,19 @@ namespace Host
 	{
 		public static int Main(string[] args)
 		{
-			int maxFrames = args.Length > 0 ? int.Parse(args[0]) : 900;
+			int maxFrames = 900;
+			bool music = false;
+			foreach (string arg in args)
+				if (arg == "--music") music = true;
+				else maxFrames = int.Parse(arg);
 			using (var server = new GameServer.GameServerStandIn(0))
 			{
 				server.Start();
 				Environment.SetEnvironmentVariable("FENBETIA_SERVER_URL", server.Url);
 				Debug.Log("Host: game server stand-in on " + server.Url + "; save folder " + Application.persistentDataPath);
 
-				int frames = Scenes.Run(maxFrames);
+				NUserManager.onFirstPlay.Add(OnFirstPlay);
+				int frames = Scenes.Run(maxFrames, music);
 
 				Console.WriteLine();
 				Console.WriteLine("==== summary after " + frames + " frames" + (frames < maxFrames ? " (Application.Quit)" : ""));
@@ -29,8 +35,20 @@ namespace Host
 					+ ", heroes [" + string.Join(", ", new List<int>(NHeroManager.userUnits.Keys)) + "]");
 				Console.WriteLine("scene: " + SceneManager.GetActiveScene().name + ", play scene state " + PlayScene.sceneState
 					+ ", game state " + NGameController.GameState);
+				string noCategories = NResourceCategory.Table.Count == 0 ? ": NResourceCategory has no rows (tables/ResourceCategoryTable.json is encrypted and not shipped)" : "";
+				if (!NUserManager.isInitialized.value)
+					Console.WriteLine("stopped in the title: the account was not loaded" + (ObnenorSDKManager.IsSignedIn ? "" : " (NTitleScene.Start did not reach ObnenorSDKManager.LogIn"
+						+ (noCategories.Length > 0 ? "; with music on, its title music load throws KeyNotFoundException" + noCategories : "") + ")"));
+				else if (SceneManager.GetActiveScene().name == "play" && PlayScene.sceneState != SceneState.SceneReady)
+					Console.WriteLine("stopped in the play scene: PlayScene.CoReadyScene waits for the map, archer and hero loads"
+						+ (noCategories.Length > 0 ? noCategories + ", so NPreLoader.LoadAsync throws KeyNotFoundException for the Map and Character categories and those loads never complete" : ""));
 			}
 			return 0;
+		}
+
+		static void OnFirstPlay()
+		{
+			Debug.Log("Host: no saved account, NUserManager makes a new one (onFirstPlay)");
 		}
 	}
 }

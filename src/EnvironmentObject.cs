@@ -9,12 +9,12 @@ public class EnvironmentObject : MonoBehaviour
     public Transform Tf { get; private set; }
 
     /// <summary>
-    /// Turning it off (a destroyed building, tower or summoner) takes its object out of the field,
-    /// which disables it and so removes it from its list.
+    /// Turning it off (a destroyed building, tower or summoner) disables it, which takes it out of
+    /// its list; the object itself stays, since it may be the unit's own.
     /// </summary>
     public bool Enable
     {
-        set { gameObject.SetActive(value); }
+        set { enabled = value; }
     }
 
     protected virtual void Awake()

@@ -12,6 +12,7 @@ using Newtonsoft.Json.Linq;
 using ObvaTro;
 using Syleto.Obnenor;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests
@@ -22,6 +23,7 @@ namespace Tests
 	{
 		readonly GameServerStandIn m_server = new GameServerStandIn(0);
 		readonly List<string> m_log = new List<string>();
+		readonly string m_oldUrl = Environment.GetEnvironmentVariable("FENBETIA_SERVER_URL");
 
 		public NetworkTests()
 		{
@@ -35,6 +37,7 @@ namespace Tests
 			SetStatic("s_iGuildID", 0);
 			typeof(NetworkManager).GetField("s_eLoginState", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
 			ObnenorSDKManager.LogIn();
+			new GameObject("NetworkStatus").AddComponent<NetworkStatus>();
 			new GameObject("NetworkManager").AddComponent<NetworkManager>();
 			RunUntil(() => NetworkManager.isLogin, "log-in");
 		}
@@ -43,6 +46,7 @@ namespace Tests
 		{
 			var ws = (WebSocketSharp.WebSocket)typeof(NetworkManager).GetField("s_ws", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
 			m_server.Stop();
+			Environment.SetEnvironmentVariable("FENBETIA_SERVER_URL", m_oldUrl);
 			SpinWait.SpinUntil(() => ws == null || ws.ReadyState == WebSocketSharp.WebSocketState.Closed, 2000);
 			Thread.Sleep(50);	// its OnClose runs right after
 		}
@@ -63,9 +67,66 @@ namespace Tests
 			}
 		}
 
+		/// <summary>A popup as its prefab holds it: the component, its root object and the given [SerializeField] fields (name, value, ...).</summary>
+		static T Popup<T>(params object[] fields) where T : MonoBehaviour
+		{
+			T ui = new GameObject(typeof(T).Name).AddComponent<T>();
+			var root = new GameObject("root");
+			root.transform.SetParent(ui.transform);
+			Set(ui, "m_objRoot", root);
+			for (int i = 0; i < fields.Length; i += 2)
+				Set(ui, (string)fields[i], fields[i + 1]);
+			StandIn.RunFrame();	// Start: the popup closes itself
+			return ui;
+		}
+
+		static void Set(object target, string name, object value)
+		{
+			for (Type t = target.GetType(); t != null; t = t.BaseType)
+			{
+				FieldInfo f = t.GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+				if (f != null) { f.SetValue(target, value); return; }
+			}
+			throw new MissingFieldException(target.GetType().Name, name);
+		}
+
+		static T Get<T>(object target, string name)
+		{
+			return (T)target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
+		}
+
+		static T Ui<T>() where T : Component { return new GameObject(typeof(T).Name).AddComponent<T>(); }
+
+		/// <summary>Creates the player's own guild as the game does: stage reached and the price in hand.</summary>
+		int CreateOwnGuild(string name)
+		{
+			while (NUserManager.currentStage < NCastleSettings.data.guildCreateStage)
+				NUserManager.ClearStage();
+			CurrencyAmount price = NRewardSettings.data.priceGuildCreate;
+			NUserManager.AddMoney(price.type, price.amount);
+			RecvGuildCreate got = null;
+			EventEx.On<RecvGuildCreate> on = m => got = m;
+			NetworkManager.onGuildCreate.Add(on);
+			NetworkManager.ReqGuildCreate(name, 3);
+			RunUntil(() => got != null, "guild_create");
+			NetworkManager.onGuildCreate.Delete(on);
+			return got.guildID;
+		}
+
+		RecvGuildInfo OwnGuildInfo()
+		{
+			RecvGuildInfo got = null;
+			EventEx.On<RecvGuildInfo> on = m => got = m;
+			NetworkManager.onGuildInfo.Add(on);
+			NetworkManager.ReqGuildInfo();
+			RunUntil(() => got != null, "guild_info");
+			NetworkManager.onGuildInfo.Delete(on);
+			return got;
+		}
+
 		int Sent(string action)
 		{
-			lock (m_log) return m_log.Count(l => l.StartsWith("{\"action\":\"" + action + "\""));
+			lock (m_log) return m_log.Count(l => l.Substring(0, l.IndexOf(" -> ")).Contains("\"action\":\"" + action + "\""));
 		}
 
 		/// <summary>Another player: one message on its own connection, as the game sends it.</summary>
@@ -77,7 +138,7 @@ namespace Tests
 			using (var ws = new ClientWebSocket())
 			{
 				ws.ConnectAsync(new Uri(m_server.Url), CancellationToken.None).Wait();
-				ws.SendAsync(new ArraySegment<byte>(Encoding.UTF8.GetBytes(msg.ToString())), WebSocketMessageType.Text, true, CancellationToken.None).Wait();
+				ws.SendAsync(new ArraySegment<byte>(Encoding.UTF8.GetBytes(msg.ToString(Newtonsoft.Json.Formatting.None))), WebSocketMessageType.Text, true, CancellationToken.None).Wait();
 				var buffer = new byte[65536];
 				WebSocketReceiveResult r = ws.ReceiveAsync(new ArraySegment<byte>(buffer), CancellationToken.None).Result;
 				ws.CloseAsync(WebSocketCloseStatus.NormalClosure, string.Empty, CancellationToken.None).Wait();
@@ -94,7 +155,6 @@ namespace Tests
 		[Fact]
 		public void LogIn_FirstLogInRegistersThenLogsIn()
 		{
-			lock (m_log) Console.WriteLine(string.Join("\n", m_log));
 			Assert.Equal(1, Sent("regist"));
 			Assert.Equal(2, Sent("auth"));	// "user not found", then after the regist
 			Assert.Equal(ObnenorSDKManager.PlayerID, NetworkManager.userNickname);
@@ -146,6 +206,204 @@ namespace Tests
 			Assert.Equal("top", season.rankingList[0].userID);
 			NetworkManager.onRank.Delete(onRank);
 			NetworkManager.onSeasonRank.Delete(onSeason);
+		}
+
+		[Fact]
+		public void Profile_InfoAndChangeOfNameAndPicture_BannedWordRefused()
+		{
+			OtherPlayer("rival", 42);
+			// the nickname check reads the localizer's banned-word list (the host gives it localization/BannedWord)
+			var go = new GameObject("StringLocalizer");
+			go.SetActive(false);
+			StringLocalizer localizer = go.AddComponent<StringLocalizer>();
+			Set(localizer, "m_textAsset", Resources.Load<TextAsset>("localization/LocalString") ?? new TextAsset("KEY_TEXT,TEXT_KOR,TEXT_ENG,TEXT_CHI_CAN\nOK,OK,OK,OK\n"));
+			Set(localizer, "m_textBannedWord", new TextAsset("KEY_TEXT,TEXT_KOR,TEXT_ENG,TEXT_CHI_CAN,TEXT_CHI_BUN\n1,badword,badword,badword,badword\n"));
+			go.SetActive(true);
+
+			Text nickname = Ui<Text>();
+			UIUserInfo info = Popup<UIUserInfo>("m_txtNickname", nickname);
+			UIUserInfo.RequestOpen("rival");
+			RunUntil(() => nickname.text == "rival", "info");
+			Assert.True(info.isOpend);
+
+			InputField input = Ui<InputField>();
+			UIUserChangeInfo change = Popup<UIUserChangeInfo>("m_inputID", input);
+			UIUserChangeInfo.RequestOpen();
+			bool refused = false;
+			EventEx.On onWrong = () => refused = true;
+			UIUserChangeInfo.onWrongNickName.Add(onWrong);
+			input.text = "my badword name";
+			change.OnClickOk();
+			UIUserChangeInfo.onWrongNickName.Delete(onWrong);
+			StandIn.RunFrames(5);
+			Assert.True(refused);
+			Assert.Equal(0, Sent("change_info"));
+
+			typeof(UIUserChangeInfo).GetMethod("OnClickIcon", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(change, new object[] { 102001 });	// the icon tapped
+			input.text = "Hero";
+			change.OnClickOk();
+			RunUntil(() => NetworkManager.userNickname == "Hero", "change_info");
+			Assert.Equal(102001, (int)NetworkManager.userImage);
+			Assert.False(change.isOpend);
+			Assert.Equal("Hero", (string)Other("info", "rival", new { targetId = ObnenorSDKManager.PlayerID })["nickname"]);
+		}
+
+		[Fact]
+		public void GuildCreate_PaysGoldPrice_NotEnoughGoldRefused()
+		{
+			if (NRewardSettings.data.priceGuildCreate.isEmpty)	// no RewardSettings shipped: a plain gold price
+				JsonUtility.FromJsonOverwrite("{\"m_priceGuildCreate\":{\"m_eType\":" + (int)CURRENCY.GOLD + ",\"m_lAmount\":5000}}", NRewardSettings.data);
+			CurrencyAmount price = NRewardSettings.data.priceGuildCreate;
+			while (NUserManager.currentStage < NCastleSettings.data.guildCreateStage)
+				NUserManager.ClearStage();
+			NUserManager.AddMoney(price.type, price.amount - 1 - NUserManager.GetUserMoney(price.type));
+			InputField name = Ui<InputField>();
+			UIGuildCreate create = Popup<UIGuildCreate>("m_inputName", name);
+			UIGuildCreate.RequestOpen();
+			name.text = "Knights";
+			create.OnClickOk();
+			StandIn.RunFrames(5);
+			Assert.Equal(0, Sent("guild_create"));
+
+			NUserManager.AddMoney(price.type, 1);
+			create.OnClickOk();
+			RunUntil(() => NetworkManager.isGuildMember, "guild_create");
+			Assert.Equal(0, NUserManager.GetUserMoney(price.type));
+			Assert.False(create.isOpend);
+			Assert.Equal("Knights", OwnGuildInfo().guildName);
+		}
+
+		[Fact]
+		public void GuildJoin_ListSearchJoinExit_WrongPasswordRefused()
+		{
+			OtherPlayer("boss", 10);
+			OtherPlayer("chief", 10);
+			int open = (int)Other("guild_create", "boss", new { name = "Open Hall", picture = 1 })["guildId"];
+			int locked = (int)Other("guild_create", "chief", new { name = "Locked Hall", picture = 2 })["guildId"];
+			Other("guild_change_info", "chief", new { password = "1234" });
+
+			RecvGuildList list = null;
+			EventEx.On<RecvGuildList> onList = m => list = m;
+			NetworkManager.onGuildList.Add(onList);
+			InputField search = Ui<InputField>();
+			UIGuildList guilds = Popup<UIGuildList>("m_inputName", search);
+			UIGuildList.RequestOpen();
+			RunUntil(() => list != null, "guild_list");
+			Assert.Equal(2, list.guilds.Length);
+			list = null;
+			search.text = "open";
+			guilds.OnClickSearch();
+			RunUntil(() => list != null, "guild_list by name");
+			NetworkManager.onGuildList.Delete(onList);
+			Assert.Equal(open, list.guilds.Single().guildID);
+
+			// the guild's page (UIGuildListItem.OnClickJoin opens it), and its join button: no password
+			UIGuildMember page = Popup<UIGuildMember>("m_txtGuildNotice", Ui<Text>(), "m_inputNotice", Ui<InputField>());
+			UIGuildMember.RequestOpen(open);
+			RunUntil(() => Get<RecvGuildInfo>(page, "m_guildInfo") != null, "guild_info");
+			page.OnClickJoin();
+			RunUntil(() => NetworkManager.guildID == open, "guild_join");
+			UIDialogYesNo.AskGuildExit(OwnGuildInfo());
+			RunUntil(() => !NetworkManager.isGuildMember, "guild_exit");
+
+			ERROR_GUILD_JOIN error = ERROR_GUILD_JOIN.UNKNOWN;
+			EventEx.On<ERROR_GUILD_JOIN> onFailed = e => error = e;
+			NetworkManager.onGuildJoinFailed.Add(onFailed);
+			NetworkManager.ReqGuildJoin(locked, "4321");
+			RunUntil(() => error == ERROR_GUILD_JOIN.PASSWORD_NOT_MATCHED, "guild_join wrong password");
+			NetworkManager.onGuildJoinFailed.Delete(onFailed);
+			Assert.False(NetworkManager.isGuildMember);
+			NetworkManager.ReqGuildJoin(locked, "1234");
+			RunUntil(() => NetworkManager.guildID == locked, "guild_join password");
+		}
+
+		[Fact]
+		public void GuildMaster_NoticePassword_KickPromoteExit()
+		{
+			int guild = CreateOwnGuild("Wolves");
+			OtherPlayer("member", 10);
+			Other("guild_join", "member", new { guildId = guild });
+
+			// notice: the guild page's edit box; password: NetworkManager's own call (no UI sends one)
+			Text notice = Ui<Text>();
+			InputField edit = Ui<InputField>();
+			UIGuildMember page = Popup<UIGuildMember>("m_txtGuildNotice", notice, "m_inputNotice", edit);
+			UIGuildMember.RequestOpen(-1);
+			RunUntil(() => Get<RecvGuildInfo>(page, "m_guildInfo") != null, "guild_info");
+			page.OnClickEditNotice();
+			edit.text = "Hunt at dawn";
+			page.OnClickChangeNotice();
+			RunUntil(() => OwnGuildInfo().guildNotice == "Hunt at dawn", "guild_change_info notice");
+			RecvGuildChangeInfo changed = null;
+			EventEx.On<RecvGuildChangeInfo> onChanged = m => changed = m;
+			NetworkManager.onGuildChangeInfo.Add(onChanged);
+			NetworkManager.ReqGuildChangeInfoPW("4321");
+			RunUntil(() => changed != null, "guild_change_info password");
+			NetworkManager.onGuildChangeInfo.Delete(onChanged);
+			Assert.Equal("4321", changed.guildPassword);
+
+			// a master with members may not leave
+			ERROR_GUILD_EXIT exitError = ERROR_GUILD_EXIT.UNKNOWN;
+			EventEx.On<ERROR_GUILD_EXIT> onExitFailed = e => exitError = e;
+			NetworkManager.onGuildExitFailed.Add(onExitFailed);
+			UIDialogYesNo.AskGuildExit(OwnGuildInfo());
+			NetworkManager.onGuildExitFailed.Delete(onExitFailed);
+			Assert.Equal(ERROR_GUILD_EXIT.GUILD_MASTER_CANNOT_EXIT_GUILD, exitError);
+
+			UIDialogYesNo.AskGuildKick("member");
+			RunUntil(() => OwnGuildInfo().guildMembers.Length == 1, "guild_kick");
+			Assert.Equal("false", (string)Other("guild_join", "member", new { guildId = guild })["result"]);
+			Other("guild_join", "member", new { guildId = guild, password = "4321" });
+			UIDialogYesNo.AskGuildPromote("member");
+			RunUntil(() => OwnGuildInfo().masterUserID == "member", "guild_promote");
+			UIDialogYesNo.AskGuildExit(OwnGuildInfo());
+			RunUntil(() => !NetworkManager.isGuildMember, "guild_exit");
+			Assert.Equal("member", (string)Other("guild_info", "member")["masterId"]);
+		}
+
+		[Fact]
+		public void GuildRanksAndAttendance()
+		{
+			DateTime now = DateTime.Now;
+			m_server.Clock = () => now.AddDays(-1);
+			OtherPlayer("rich", 0);
+			Other("guild_create", "rich", new { name = "Rich Hall", picture = 4 });
+			Other("wave", "rich", new { wave = 900 });
+			int guild = CreateOwnGuild("Wolves");
+			OtherPlayer("member", 0);
+			Other("guild_join", "member", new { guildId = guild });
+			Other("guild_attend", "member");	// yesterday
+			m_server.Clock = () => now;
+
+			// opening the own guild's page claims the attendance
+			UIGuildMember page = Popup<UIGuildMember>("m_txtGuildNotice", Ui<Text>(), "m_inputNotice", Ui<InputField>());
+			UIGuildMember.RequestOpen(-1);
+			RunUntil(() => Sent("guild_attend") == 2, "guild_attend");
+			StandIn.RunFrames(5);
+			lock (m_log) Assert.Contains("\"lastAttendNum\":1", m_log.Last(l => l.Contains("\"action\":\"guild_attend\"")));
+			int infos = Sent("guild_info");
+			UIGuildMember.RequestOpen(-1);	// a second claim on the same day is not sent
+			RunUntil(() => Sent("guild_info") > infos, "guild_info");
+			StandIn.RunFrames(5);
+			Assert.Equal(2, Sent("guild_attend"));
+			// GuildLvTable is encrypted (not shipped): no guild level, so the gold (5000 + (lvl-1)*500) * lastAttendNum stays 0
+
+			RecvGuildRank rank = null;
+			RecvGuildSeasonRank season = null;
+			EventEx.On<RecvGuildRank> onRank = m => rank = m;
+			EventEx.On<RecvGuildSeasonRank> onSeason = m => season = m;
+			NetworkManager.onGuildRank.Add(onRank);
+			NetworkManager.onGuildSeasonRank.Add(onSeason);
+			page.OnClickMode((int)UIGuildMember.MODE.RANKING);
+			RunUntil(() => rank != null, "guild_rank");
+			Assert.Equal(2, rank.guildRank);
+			Assert.Equal(new[] { "Rich Hall", "Wolves" }, rank.rankingList.Select(r => r.guildName));
+			page.OnClickMode((int)UIGuildMember.MODE.SEASON_RANKING);
+			page.OnClickTopRank();
+			RunUntil(() => season != null && season.isTopRanking, "guild_season_rank 1-100");
+			NetworkManager.onGuildRank.Delete(onRank);
+			NetworkManager.onGuildSeasonRank.Delete(onSeason);
+			Assert.Equal(2, season.rankingList.Length);
 		}
 	}
 }

@@ -55,6 +55,7 @@ namespace FenbeTia
             {
                 ContractResolver = s_resolver,
                 TypeNameHandling = TypeNameHandling.Auto,
+                DefaultValueHandling = DefaultValueHandling.IgnoreAndPopulate, // a member left out reads its [DefaultValue]
                 SerializationBinder = new GameTypeBinder()
             };
         }

@@ -829,7 +829,7 @@ namespace FenbeTia
         private static Dictionary<int, int> s_dicApplyPassiveLevels = new Dictionary<int, int>();
         private static void ApplyPassive(NUnitObject argUnitObject)
         {
-            if (argUnitObject == null && !argUnitObject.IsAlly) return;
+            if (argUnitObject == null || !argUnitObject.IsAlly) return;
             Unit unit = Unit.GetTableData(argUnitObject.OriginalUnitId);
             if (unit == null) return;
             NArtifact passiveArti = unit.passiveArtifact;
@@ -861,7 +861,7 @@ namespace FenbeTia
 
         private static void DelPassive(NUnitObject argUnitObject)
         {
-            if (argUnitObject == null && !argUnitObject.IsAlly) return;
+            if (argUnitObject == null || !argUnitObject.IsAlly) return;
             Unit unit = Unit.GetTableData(argUnitObject.OriginalUnitId);
             if (unit == null) return;
             NArtifact passiveArti = unit.passiveArtifact;

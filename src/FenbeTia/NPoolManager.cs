@@ -40,6 +40,11 @@ namespace FenbeTia {
             _spawnPoolRoot = GameObject.Find("SpawnPools") ?? new GameObject("SpawnPools");
         }
 
+        protected override void OnAwake() {
+            // The static constructor runs before the first instance exists, so the root is set up here.
+            OnSceneChanged(string.Empty);
+        }
+
         /// <summary>
         /// 풀 생성.
         /// </summary>

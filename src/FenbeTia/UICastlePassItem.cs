@@ -181,12 +181,12 @@ namespace FenbeTia {
 
 		// Events
 		public void OnClickRewardFree() {
-			// The true argument marks the free-track request; the paid button leaves it out.
+			// The true argument marks the free-track request; the paid button passes false.
 			MissionManager.RequestCastlePassReward(m_iPassID, true);
 		}
 
 		public void OnClickRewardPass() {
-			MissionManager.RequestCastlePassReward(m_iPassID);
+			MissionManager.RequestCastlePassReward(m_iPassID, false);
 		}
 
         public void OnClickPassArea()

@@ -133,6 +133,7 @@ namespace ObvaTro
 
         private void ApplyText()
         {
+            CheckInitialize();
             if(m_valueFormatter != null)
             {
                 uiText.text = m_valueFormatter(m_curValue);

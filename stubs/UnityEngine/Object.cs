@@ -79,6 +79,7 @@ namespace UnityEngine
 			go.m_activeSelf = src.m_activeSelf;
 			go.tag = src.tag;
 			go.layer = src.layer;
+			if (src.transform is RectTransform) go.AddComponent(typeof(RectTransform));
 			go.transform.CopyFrom(src.transform);
 			map[src.transform] = go.transform;
 			foreach (Component c in src.m_components)

@@ -1,0 +1,390 @@
+using System;
+using System.IO;
+using System.Reflection;
+using FenbeTia;
+using Newtonsoft.Json.Linq;
+using ObvaTro;
+using ObvaTro.CloudOnce;
+using Syleto.Obnenor;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>
+	/// Player level, attendance, castle pass, tutorial, options, auto-play/speed/screen saver, gold ad bonus, notice page
+	/// and the update dialog: each through the first commit's handler on a new account, checked in the saved prefs.
+	/// StageTable is encrypted and not shipped, so a stage here is a plain NORMAL stage row (Stage below).
+	/// </summary>
+	public class ProgressTests
+	{
+		const BindingFlags Any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+
+		sealed class Stage : IStageData
+		{
+			public STAGE_TYPE type => STAGE_TYPE.NORMAL;
+			public int spawnMaxCount => 0;
+			public int[] spawnRepeat_StartArray => new int[0];
+			public float spawnInterval => 1f;
+			public string[] spawnNames => new string[0];
+			public string[] spawnBossNames => new string[0];
+		}
+
+		/// <summary>
+		/// A new install: SDK sign-in and load, then the managers as the scenes hold them. serverTimeFetched is the
+		/// device's record of its last server-time fetch (an hour ago, or never); the time servers are unreachable here.
+		/// </summary>
+		static void NewAccount(bool serverTimeFetched = true)
+		{
+			TestGame.Fresh();
+			EncryptPrefs.SetLong("PREFS_LAST_FETCHED_SERVER_TIME", serverTimeFetched ? DateTime.UtcNow.AddHours(-1).Ticks : 0L);
+			ObnenorSDKManager.LogIn();
+			CloudValue.ReqPullLocal();
+			// a missing key keeps the value in memory: every saved value back to its default, and the statics read below
+			foreach (Type t in typeof(NUserManager).Assembly.GetTypes())
+				if (!t.ContainsGenericParameters)
+					foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+						if (typeof(CloudValue).IsAssignableFrom(f.FieldType) && f.GetValue(null) is CloudValue v && v.GetType().GetProperty("defaultValue") is PropertyInfo d)
+							v.GetType().GetProperty("value").SetValue(v, d.GetValue(v));
+			Set(typeof(NUserManager), "s_userLevelData", null);
+			Set(typeof(NUserManager), "s_iExitCount", 0);
+			Set(typeof(MissionManager), "s_datePassEnd", DateTime.MinValue);
+			NUserManager.playerLevel.Value = 0;
+			NUserManager.isAutoPlay.Value = false;
+			NUserManager.isScreenSave.Value = false;
+			NUserManager.isInitialized.value = false;
+			Set(typeof(NGameController), "s_eGameState", GameState.BattleReady);
+			TimeManager.SetTimeBaseScale(1f);
+			new GameObject("TimeManager").AddComponent<TimeManager>();
+			new GameObject("UserManager").AddComponent<NUserManager>();
+			new GameObject("AttendanceManager").AddComponent<AttendanceManager>();
+			new GameObject("MissionManager").AddComponent<MissionManager>();
+			Ui<UIDialogOk>();
+			StandIn.RunFrames(2);
+			Assert.True(NUserManager.isInitialized.value);
+		}
+
+		/// <summary>A component as a scene holds it: a popup gets its root; fields are set before Awake.</summary>
+		static T Ui<T>(params object[] fields) where T : Component
+		{
+			var go = new GameObject(typeof(T).Name);
+			go.SetActive(false);
+			T ui = go.AddComponent<T>();
+			if (ui is UIPopupBase) Set(ui, "m_objRoot", Child(go, "root"));
+			for (int i = 0; i < fields.Length; i += 2) Set(ui, (string)fields[i], fields[i + 1]);
+			go.SetActive(true);
+			StandIn.RunFrame();
+			return ui;
+		}
+
+		static GameObject Child(GameObject parent, string name)
+		{
+			var go = new GameObject(name);
+			go.transform.SetParent(parent.transform);
+			return go;
+		}
+
+		static T Prefab<T>(Action<T> fill = null) where T : Component
+		{
+			string path = "prefabs/test/" + typeof(T).Name;
+			StandIn.RegisterPrefab(path, () => { var go = new GameObject(typeof(T).Name, typeof(RectTransform)); T c = go.AddComponent<T>(); fill?.Invoke(c); return go; });
+			return Resources.Load<GameObject>(path).GetComponent<T>();
+		}
+
+		static void Set(object target, string field, object value)
+		{
+			Type type = target as Type ?? target.GetType();
+			for (Type t = type; t != null; t = t.BaseType)
+			{
+				FieldInfo f = t.GetField(field, Any | BindingFlags.DeclaredOnly);
+				if (f != null) { f.SetValue(f.IsStatic ? null : target, value); return; }
+			}
+			throw new MissingFieldException(type.Name, field);
+		}
+
+		static JObject Saved()
+		{
+			PlayerPrefs.Save();
+			return JObject.Parse(File.ReadAllText(Path.Combine(Application.persistentDataPath, "PlayerPrefs.json")));
+		}
+
+		static void PlayStage()
+		{
+			NGameController.StartStage(new Stage(), (int)NUserManager.currentStage);
+			NGameController.ReqStageClear();
+			NGameController.ReqExitStage();
+		}
+
+		//============================================
+		// player level
+		//============================================
+		[Fact]
+		public void PlayerExp_LevelUp_PaysGemsAndSkillPoints()
+		{
+			NewAccount();
+			Assert.Equal(1, (int)NUserManager.playerLevel);
+
+			NUserManager.AddMoney(CURRENCY.PLAYER_EXP, 350, "test");   // levels 2 and 3 (totals 100, 300)
+
+			JObject saved = Saved();
+			Assert.Equal(3, (int)NUserManager.playerLevel);
+			Assert.Equal(350L, (long)saved["CLOUD_PLAYER_EXP"]);
+			Assert.Equal(2, (int)saved["CLOUD_USER_SKILL_POINT"]);      // 1 SP for each level from 2
+			Assert.Equal(10, (int)saved["CLOUD_USER_GEM_CASH"]);        // only the reached level's gems
+		}
+
+		//============================================
+		// beginner attendance
+		//============================================
+		static UIAttendanceBeginner Attendance()
+		{
+			return Ui<UIAttendanceBeginner>("m_itemMaker", Ui<UIAttendanceItemMaker>("m_prefabChild", Prefab<UIAttendanceItem>()),
+				"m_objAvailable", new GameObject("available"), "m_objUnavailable", new GameObject("unavailable"));
+		}
+
+		[Fact]
+		public void Attendance_OneClaimADay()
+		{
+			NewAccount();
+			UIAttendanceBeginner popup = Attendance();
+			Assert.False(TimeManager.isExpiredServerTime);
+
+			UIAttendanceBeginner.RequestOpen();
+			Assert.True(popup.isOpend);
+			popup.OnClickAttend();                       // day 1: 2000 gold
+
+			Assert.False(popup.isOpend);
+			Assert.Equal(3000.0, (double)Saved()["CLOUD_USER_GOLD"]);
+			Assert.Equal(1, (int)Saved()["CLOUD_LAST_ATTEND_DAY"]);
+
+			UIAttendanceBeginner.RequestOpen();          // the same day: shown as taken, a click only closes
+			Assert.True(popup.isOpend);
+			popup.OnClickAttend();
+			Assert.False(AttendanceManager.ReqAttendDayBeginner(2));
+			Assert.Equal(3000.0, (double)Saved()["CLOUD_USER_GOLD"]);
+			Assert.Equal(1, (int)Saved()["CLOUD_LAST_ATTEND_DAY"]);
+		}
+
+		[Fact]
+		public void Attendance_WithoutServerTime_DoesNotOpen()
+		{
+			NewAccount(serverTimeFetched: false);
+			UIAttendanceBeginner popup = Attendance();
+			Assert.True(TimeManager.isExpiredServerTime);
+
+			UIAttendanceBeginner.RequestOpen();
+
+			Assert.False(popup.isOpend);
+			Assert.True(UIDialogOk.GetPopup().isOpend);  // "server time sync failed"
+			Assert.Equal(1000.0, (double)Saved()["CLOUD_USER_GOLD"]);
+		}
+
+		//============================================
+		// castle pass
+		//============================================
+		[Fact]
+		public void CastlePass_FreeTrackClaims_PremiumLockedUntilBought()
+		{
+			NewAccount();
+			UICastlePassItem itemPrefab = Prefab<UICastlePassItem>(item =>
+			{
+				foreach (string track in new[] { "m_uiRewardFree", "m_uiRewardPass" })
+				{
+					FieldInfo f = typeof(UICastlePassItem).GetField(track, Any);
+					object reward = f.GetValue(item);
+					Set(reward, "m_uiReward", Child(item.gameObject, track).AddComponent<UIDialogRewardItem>());
+					f.SetValue(item, reward);
+				}
+			});
+			UICastlePass popup = Ui<UICastlePass>("m_itemMaker", Ui<UICastlePassItemMaker>("m_prefabChild", itemPrefab));
+			UICastlePass.RequestOpen();
+			System.Console.WriteLine("DBG rows=" + PassMissionData.Table.Count + " save=" + MissionManager.GetCastlePassToday()?.missionID + " exp=" + TimeManager.isExpiredServerTime + " g=" + PassMissionData.GetGroup(202612)?.missionList.Count + " pref=" + itemPrefab.transform.GetType().Name + " kids=" + ((UICastlePassItemMaker)typeof(UICastlePass).GetField("m_itemMaker", Any).GetValue(popup)).childCount + " cs=" + CastlePassSave.missionData?.Id);
+			Assert.True(popup.isOpend);
+			UICastlePassItem first = popup.GetComponentInChildren<UICastlePassItem>(true) ?? UnityEngine.Object.FindObjectOfType<UICastlePassItem>();
+
+			first.OnClickRewardFree();                   // not done yet (0 of 3 waves): refused
+			Assert.Equal(1000.0, (double)Saved()["CLOUD_USER_GOLD"]);
+
+			for (int i = 0; i < 3; i++) PlayStage();
+			first.OnClickRewardFree();
+			first.OnClickRewardFree();                   // once only
+			first.OnClickRewardPass();                   // premium: product 99001100 not bought
+			StandIn.RunFrame();
+
+			JObject saved = Saved();
+			Assert.Equal(4000.0, (double)saved["CLOUD_USER_GOLD"]);
+			Assert.Equal(0, (int)saved["CLOUD_USER_GEM_CASH"]);
+			CastlePassSave pass = CloudData<CastlePassSave>.ToCloudValue((string)saved["CLOUD_CASTLE_PASS_SAVE"], null);
+			Assert.Equal(1, pass.rewardedCountFree);
+			Assert.Equal(0, pass.rewardedCountPass);
+			Assert.False(pass.passEnabled);
+
+			MissionManager.castlePassSave.SetEnablePass();   // what buying the product does (NShopManager.RewardProduct)
+			first.OnClickRewardPass();
+			Assert.Equal(50, (int)Saved()["CLOUD_USER_GEM_CASH"]);
+		}
+
+		//============================================
+		// tutorial
+		//============================================
+		[Fact]
+		public void Tutorial_StartStep_AdvancesSavedStep()
+		{
+			NewAccount();
+			EncryptPrefs.SetInt("PREFS_TUTORIAL_STEP", 0);
+			UITutorialStepStart step = Ui<UITutorialStepStart>("m_szOpenStepName", "START");
+			StandIn.RunFrame();
+			Assert.True(step.isOpend);
+
+			step.OnClickAction();
+			StandIn.RunFrame();
+
+			Assert.Equal("USE_HERO_SKILL", TutorialManager.currentStep);
+			Assert.Equal(1, (int)Saved()["PREFS_TUTORIAL_STEP"]);
+			Assert.True(step == null);                   // the step is done and destroyed
+		}
+
+		//============================================
+		// options
+		//============================================
+		[Fact]
+		public void Options_SavedInPrefs()
+		{
+			NewAccount();
+			foreach (string name in new[] { "QUARTER", "TOP" })
+				new GameObject("Camera" + name, typeof(Camera)).AddComponent<CameraInGame>().uiName = name;
+			UIOptions options = Ui<UIOptions>("m_togFrame", new GameObject("frame").AddComponent<Michsky.UI.ModernUIPack.HorizontalSelector>());
+			UIButtonCameraSet top = Ui<UIButtonCameraSet>("m_bChangeCamera", true, "m_szCamName", "TOP");
+
+			options.OnClickSound(false);
+			options.OnClickMusic(false);
+			options.OnClickShadow(false);
+			options.OnClickEffect(false);
+			FrameRateManager.currentFrameRate.Value = 30;
+			options.OnClickFrameRateNext();
+			top.OnClick();
+
+			JObject saved = Saved();
+			Assert.Equal(0, (int)saved["SOUNDS"]);
+			Assert.Equal(0, (int)saved["MUSIC"]);
+			Assert.Equal(0, (int)saved["PREFS_USE_SHADOW"]);
+			Assert.Equal(0, (int)saved["PREFS_OPTION_USE_EFFECTS"]);
+			Assert.Equal(40, FrameRateManager.currentFrameRate.Value);
+			Assert.Equal("40", saved["PREFS_FRAME_RATE"].ToString());
+			Assert.Equal("TOP", (string)saved["PREFS_LOBBY_CAMERA"]);
+			Assert.Equal("TOP", NUserManager.selectedPlayCamera.Value);   // the default: nothing to save
+		}
+
+		//============================================
+		// auto-play, battle speed, screen saver
+		//============================================
+		[Fact]
+		public void AutoPlay_StartsWithTimeLeft_UsesItUp()
+		{
+			NewAccount();
+			UIAutoPlay popup = Ui<UIAutoPlay>();
+			UIButtonAutoPlay button = Ui<UIButtonAutoPlay>();
+
+			button.OnClickAutoPlay();                    // no time: the shop would open instead
+			Assert.False(popup.isOpend);
+
+			NUserManager.AddMoney(CURRENCY.AUTO_PLAY, 1, "test");   // 1 minute, as attendance day 3 or the shop pays it
+			button.OnClickAutoPlay();
+			Assert.True(popup.isOpend);
+			popup.OnClickStartAutoPlay();
+			Assert.True((bool)NUserManager.isAutoPlay);
+
+			StandIn.RunFrames(90);                       // 3 s
+			Assert.InRange((float)Saved()["CLOUD_AUTO_PLAY_REMAIN_TIME"], 56f, 57.1f);
+			StandIn.RunFrames(60 * 30);
+			Assert.False((bool)NUserManager.isAutoPlay);
+			Assert.Equal(0f, (float)Saved()["CLOUD_AUTO_PLAY_REMAIN_TIME"]);
+		}
+
+		[Fact]
+		public void BattleSpeed_AndScreenSaver()
+		{
+			NewAccount();
+			var x15 = Ui<UIButtonPlaySpeed>("m_iBattleSpeedIndex", 1);
+			var x2 = Ui<UIButtonPlaySpeed>("m_iBattleSpeedIndex", 2);     // needs the speed ticket (shop)
+			UIScreenSaver saver = Ui<UIScreenSaver>("m_sliderUnlock", new GameObject("unlock").AddComponent<Slider>());
+
+			x15.OnClick();
+			Assert.Equal(1.5f, Time.timeScale);
+			Assert.Equal(1, (int)Saved()["PREFS_BATTLE_PLAY_SPEED"]);
+			x2.OnClick();
+			Assert.Equal(1.5f, Time.timeScale);
+			Assert.Equal(1, (int)Saved()["PREFS_BATTLE_PLAY_SPEED"]);
+
+			FrameRateManager.currentFrameRate.Value = 60;
+			Ui<UIButtonScreenSaver>().OnClickScreenSaver();
+			Assert.True(saver.isOpend);
+			Assert.Equal(10, Application.targetFrameRate);
+			saver.OnSliderValue(1f);                     // slid to unlock
+			Assert.False(saver.isOpend);
+			Assert.Equal(60, Application.targetFrameRate);
+		}
+
+		//============================================
+		// gold ad bonus
+		//============================================
+		[Fact]
+		public void GoldAdBonus_FifthExit_VideoPaysGold()
+		{
+			NewAccount();
+			UIGoldWatchAd popup = Ui<UIGoldWatchAd>();
+			var video = new GameObject("WatchAd").AddComponent<UIButtonRV>();
+			var complete = new UnityEngine.Events.UnityEvent();
+			complete.AddListener(popup.OnWatchAdComplete);
+			Set(video, "m_eventOnRewardComplete", complete);   // wired in the popup's prefab
+			PlayStage();
+			PlayStage();                                 // stage 3; exits 1 and 2
+			PlayStage();
+			PlayStage();
+			Assert.False(popup.isOpend);                 // 4 exits: no offer yet
+			double gold = (double)Saved()["CLOUD_USER_GOLD"];
+
+			PlayStage();
+			Assert.True(popup.isOpend);
+			video.OnClickOpenVideo();
+
+			Assert.False(popup.isOpend);
+			Assert.InRange((double)Saved()["CLOUD_USER_GOLD"] - gold, 500, 1000);
+		}
+
+		//============================================
+		// notice page, update dialog
+		//============================================
+		[Fact]
+		public void Notice_OpensTheNoticePageInTheWebView()
+		{
+			NewAccount();
+			UINoticeWeb notice = Ui<UINoticeWeb>("m_margin", new RectOffset(), "m_referenceResolution", new Vector2(1080, 1920));
+			UIOutGame lobby = Ui<UIOutGame>();
+
+			lobby.OnClickNotice();
+
+			Assert.True(notice.isOpend);
+			WebViewObject web = UnityEngine.Object.FindObjectOfType<WebViewObject>();
+			Assert.Equal(NConstant.GetNoticeURL(StringLocalizer.currentLanguage), web.Url);
+			Assert.True(web.Visible);
+			notice.Close();
+			StandIn.RunFrame();
+			Assert.True(UnityEngine.Object.FindObjectOfType<WebViewObject>() == null);
+		}
+
+		[Fact]
+		public void UpdateDialog_OkQuitsTheGame()
+		{
+			NewAccount();
+			FirebaseConfig.onInvalidClientVersion.Call();
+			var dialog = (UIDialogOk)UIDialogOk.GetPopup();
+			Assert.True(dialog.isOpend);
+
+			dialog.Close();                              // OK: the store page, then quit
+
+			Assert.Equal(0, StandIn.RunFrames(5));
+		}
+	}
+}
