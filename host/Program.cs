@@ -1,5 +1,5 @@
-// The start program: does Unity's part and no more. Starts the game server stand-in on loopback and points the game
-// at it, loads the title scene, runs the frame loop, taps start once it shows, and prints the log and a summary.
+// The start program: does Unity's part and no more. Starts the game server stand-in on loopback (also the time server)
+// and points the game at it, loads the title scene, runs the frame loop, taps start once it shows, and prints the log and a summary.
 // Usage: dotnet run --project host [frames] [--music]   (default 900 frames = 30 s of game time; the save: env FENBETIA_DATA or <bin>/save)
 using System;
 using System.Collections.Generic;
@@ -23,6 +23,7 @@ namespace Host
 			{
 				server.Start();
 				Environment.SetEnvironmentVariable("FENBETIA_SERVER_URL", server.Url);
+				Environment.SetEnvironmentVariable("FENBETIA_TIME_URL", "http://127.0.0.1:" + server.Port + "/getTime");
 				Debug.Log("Host: game server stand-in on " + server.Url + "; save folder " + Application.persistentDataPath);
 
 				NUserManager.onFirstPlay.Add(OnFirstPlay);

@@ -104,23 +104,20 @@ namespace Tests
 				NUserManager.ClearStage();
 			CurrencyAmount price = NRewardSettings.data.priceGuildCreate;
 			NUserManager.AddMoney(price.type, price.amount);
-			RecvGuildCreate got = null;
-			EventEx.On<RecvGuildCreate> on = m => got = m;
-			NetworkManager.onGuildCreate.Add(on);
-			NetworkManager.ReqGuildCreate(name, 3);
-			RunUntil(() => got != null, "guild_create");
-			NetworkManager.onGuildCreate.Delete(on);
-			return got.guildID;
+			return Await(ref NetworkManager.onGuildCreate, () => NetworkManager.ReqGuildCreate(name, 3)).guildID;
 		}
 
-		RecvGuildInfo OwnGuildInfo()
+		static RecvGuildInfo OwnGuildInfo() { return Await(ref NetworkManager.onGuildInfo, NetworkManager.ReqGuildInfo); }
+
+		/// <summary>Sends a request and runs frames until NetworkManager raises the event of its reply (and match holds).</summary>
+		static T Await<T>(ref EventEx.Type<T> reply, Action request, Func<T, bool> match = null) where T : class
 		{
-			RecvGuildInfo got = null;
-			EventEx.On<RecvGuildInfo> on = m => got = m;
-			NetworkManager.onGuildInfo.Add(on);
-			NetworkManager.ReqGuildInfo();
-			RunUntil(() => got != null, "guild_info");
-			NetworkManager.onGuildInfo.Delete(on);
+			T got = null;
+			EventEx.On<T> on = m => { if (match == null || match(m)) got = m; };
+			reply.Add(on);
+			request();
+			RunUntil(() => got != null, typeof(T).Name);
+			reply.Delete(on);
 			return got;
 		}
 
@@ -165,13 +162,7 @@ namespace Tests
 		public void StageClear_UploadsWaveAndGetsRank()
 		{
 			OtherPlayer("rival", 1000);
-			RecvWave got = null;
-			EventEx.On<RecvWave> onWave = m => got = m;
-			NetworkManager.onWave.Add(onWave);
-			NUserManager.ClearStage();
-			int stage = NUserManager.currentStage;
-			RunUntil(() => got != null && got.userWave == stage, "wave");
-			NetworkManager.onWave.Delete(onWave);
+			RecvWave got = Await(ref NetworkManager.onWave, NUserManager.ClearStage, m => m.userWave == NUserManager.currentStage);
 			Assert.Equal(2, got.userRank);
 			Assert.Equal(2, (int)NetworkManager.userRank);
 		}
@@ -181,31 +172,19 @@ namespace Tests
 		{
 			OtherPlayer("top", 500);
 			OtherPlayer("second", 300);
-			RecvRank rank = null;
-			RecvSeasonRank season = null;
-			EventEx.On<RecvRank> onRank = m => rank = m;
-			EventEx.On<RecvSeasonRank> onSeason = m => season = m;
-			NetworkManager.onRank.Add(onRank);
-			NetworkManager.onSeasonRank.Add(onSeason);
-
-			NetworkManager.ReqRank();
-			RunUntil(() => rank != null, "rank");
+			UIRankList list = Popup<UIRankList>();
+			RecvRank rank = Await(ref NetworkManager.onRank, () => UIRankList.RequestOpen());	// the own rank's rows
 			Assert.Equal(new[] { "top", "second", ObnenorSDKManager.PlayerID }, rank.rankingList.Select(r => r.userID));
 			Assert.Equal(3, rank.userRank);
 			Assert.False(rank.isTopRanking);
 
-			rank = null;
-			NetworkManager.ReqRank(1, 2);
-			RunUntil(() => rank != null, "rank 1-2");
-			Assert.Equal(new[] { 500, 300 }, rank.rankingList.Select(r => r.userWave));
+			rank = Await(ref NetworkManager.onRank, list.OnClickTopRank);
+			Assert.Equal(new[] { 500, 300 }, rank.rankingList.Take(2).Select(r => r.userWave));
 			Assert.True(rank.isTopRanking);
 
-			NetworkManager.ReqSeasonRank(1, 100);
-			RunUntil(() => season != null, "season rank");
+			RecvSeasonRank season = Await(ref NetworkManager.onSeasonRank, () => list.OnClickRank((int)RANK_TYPE.SEASON_WAVE));
 			Assert.Equal(new[] { 1, 2, 3 }, season.rankingList.Select(r => r.userRanking));
 			Assert.Equal("top", season.rankingList[0].userID);
-			NetworkManager.onRank.Delete(onRank);
-			NetworkManager.onSeasonRank.Delete(onSeason);
 		}
 
 		[Fact]
@@ -282,20 +261,11 @@ namespace Tests
 			int locked = (int)Other("guild_create", "chief", new { name = "Locked Hall", picture = 2 })["guildId"];
 			Other("guild_change_info", "chief", new { password = "1234" });
 
-			RecvGuildList list = null;
-			EventEx.On<RecvGuildList> onList = m => list = m;
-			NetworkManager.onGuildList.Add(onList);
 			InputField search = Ui<InputField>();
 			UIGuildList guilds = Popup<UIGuildList>("m_inputName", search);
-			UIGuildList.RequestOpen();
-			RunUntil(() => list != null, "guild_list");
-			Assert.Equal(2, list.guilds.Length);
-			list = null;
+			Assert.Equal(2, Await(ref NetworkManager.onGuildList, () => UIGuildList.RequestOpen()).guilds.Length);
 			search.text = "open";
-			guilds.OnClickSearch();
-			RunUntil(() => list != null, "guild_list by name");
-			NetworkManager.onGuildList.Delete(onList);
-			Assert.Equal(open, list.guilds.Single().guildID);
+			Assert.Equal(open, Await(ref NetworkManager.onGuildList, guilds.OnClickSearch).guilds.Single().guildID);
 
 			// the guild's page (UIGuildListItem.OnClickJoin opens it), and its join button: no password
 			UIGuildMember page = Popup<UIGuildMember>("m_txtGuildNotice", Ui<Text>(), "m_inputNotice", Ui<InputField>());
@@ -334,13 +304,7 @@ namespace Tests
 			edit.text = "Hunt at dawn";
 			page.OnClickChangeNotice();
 			RunUntil(() => OwnGuildInfo().guildNotice == "Hunt at dawn", "guild_change_info notice");
-			RecvGuildChangeInfo changed = null;
-			EventEx.On<RecvGuildChangeInfo> onChanged = m => changed = m;
-			NetworkManager.onGuildChangeInfo.Add(onChanged);
-			NetworkManager.ReqGuildChangeInfoPW("4321");
-			RunUntil(() => changed != null, "guild_change_info password");
-			NetworkManager.onGuildChangeInfo.Delete(onChanged);
-			Assert.Equal("4321", changed.guildPassword);
+			Assert.Equal("4321", Await(ref NetworkManager.onGuildChangeInfo, () => NetworkManager.ReqGuildChangeInfoPW("4321")).guildPassword);
 
 			// a master with members may not leave
 			ERROR_GUILD_EXIT exitError = ERROR_GUILD_EXIT.UNKNOWN;
@@ -388,21 +352,11 @@ namespace Tests
 			Assert.Equal(2, Sent("guild_attend"));
 			// GuildLvTable is encrypted (not shipped): no guild level, so the gold (5000 + (lvl-1)*500) * lastAttendNum stays 0
 
-			RecvGuildRank rank = null;
-			RecvGuildSeasonRank season = null;
-			EventEx.On<RecvGuildRank> onRank = m => rank = m;
-			EventEx.On<RecvGuildSeasonRank> onSeason = m => season = m;
-			NetworkManager.onGuildRank.Add(onRank);
-			NetworkManager.onGuildSeasonRank.Add(onSeason);
-			page.OnClickMode((int)UIGuildMember.MODE.RANKING);
-			RunUntil(() => rank != null, "guild_rank");
+			RecvGuildRank rank = Await(ref NetworkManager.onGuildRank, () => page.OnClickMode((int)UIGuildMember.MODE.RANKING));
 			Assert.Equal(2, rank.guildRank);
 			Assert.Equal(new[] { "Rich Hall", "Wolves" }, rank.rankingList.Select(r => r.guildName));
 			page.OnClickMode((int)UIGuildMember.MODE.SEASON_RANKING);
-			page.OnClickTopRank();
-			RunUntil(() => season != null && season.isTopRanking, "guild_season_rank 1-100");
-			NetworkManager.onGuildRank.Delete(onRank);
-			NetworkManager.onGuildSeasonRank.Delete(onSeason);
+			RecvGuildSeasonRank season = Await(ref NetworkManager.onGuildSeasonRank, page.OnClickTopRank, m => m.isTopRanking);
 			Assert.Equal(2, season.rankingList.Length);
 		}
 	}

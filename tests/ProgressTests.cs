@@ -166,27 +166,12 @@ namespace Tests
 			Assert.Equal(1, (int)Saved()["CLOUD_LAST_ATTEND_DAY"]);
 		}
 
-		[Fact]
-		public void Attendance_WithoutServerTime_DoesNotOpen()
-		{
-			NewAccount(serverTimeFetched: false);
-			UIAttendanceBeginner popup = Attendance();
-			Assert.True(TimeManager.isExpiredServerTime);
-
-			UIAttendanceBeginner.RequestOpen();
-
-			Assert.False(popup.isOpend);
-			Assert.True(UIDialogOk.GetPopup().isOpend);  // "server time sync failed"
-			Assert.Equal(1000.0, (double)Saved()["CLOUD_USER_GOLD"]);
-		}
-
 		//============================================
 		// castle pass
 		//============================================
-		[Fact]
-		public void CastlePass_FreeTrackClaims_PremiumLockedUntilBought()
+		/// <summary>The castle pass popup; its list items come from the returned maker.</summary>
+		static UICastlePassItemMaker CastlePass()
 		{
-			NewAccount();
 			UICastlePassItem itemPrefab = Prefab<UICastlePassItem>(item =>
 			{
 				foreach (string track in new[] { "m_uiRewardFree", "m_uiRewardPass" })
@@ -197,11 +182,19 @@ namespace Tests
 					f.SetValue(item, reward);
 				}
 			});
-			UICastlePass popup = Ui<UICastlePass>("m_itemMaker", Ui<UICastlePassItemMaker>("m_prefabChild", itemPrefab));
+			UICastlePassItemMaker maker = Ui<UICastlePassItemMaker>("m_prefabChild", itemPrefab);
+			Ui<UICastlePass>("m_itemMaker", maker);
+			return maker;
+		}
+
+		[Fact]
+		public void CastlePass_FreeTrackClaims_PremiumLockedUntilBought()
+		{
+			NewAccount();
+			UICastlePassItemMaker items = CastlePass();
 			UICastlePass.RequestOpen();
-			System.Console.WriteLine("DBG rows=" + PassMissionData.Table.Count + " save=" + MissionManager.GetCastlePassToday()?.missionID + " exp=" + TimeManager.isExpiredServerTime + " g=" + PassMissionData.GetGroup(202612)?.missionList.Count + " pref=" + itemPrefab.transform.GetType().Name + " kids=" + ((UICastlePassItemMaker)typeof(UICastlePass).GetField("m_itemMaker", Any).GetValue(popup)).childCount + " cs=" + CastlePassSave.missionData?.Id);
-			Assert.True(popup.isOpend);
-			UICastlePassItem first = popup.GetComponentInChildren<UICastlePassItem>(true) ?? UnityEngine.Object.FindObjectOfType<UICastlePassItem>();
+			Assert.True(UICastlePass.GetPopup().isOpend);
+			UICastlePassItem first = items.GetChild(0);  // mission 1: clear 3 waves, 3000 gold / 50 gems
 
 			first.OnClickRewardFree();                   // not done yet (0 of 3 waves): refused
 			Assert.Equal(1000.0, (double)Saved()["CLOUD_USER_GOLD"]);
@@ -214,7 +207,7 @@ namespace Tests
 
 			JObject saved = Saved();
 			Assert.Equal(4000.0, (double)saved["CLOUD_USER_GOLD"]);
-			Assert.Equal(0, (int)saved["CLOUD_USER_GEM_CASH"]);
+			Assert.Null(saved["CLOUD_USER_GEM_CASH"]);                // no gems paid
 			CastlePassSave pass = CloudData<CastlePassSave>.ToCloudValue((string)saved["CLOUD_CASTLE_PASS_SAVE"], null);
 			Assert.Equal(1, pass.rewardedCountFree);
 			Assert.Equal(0, pass.rewardedCountPass);
@@ -223,6 +216,23 @@ namespace Tests
 			MissionManager.castlePassSave.SetEnablePass();   // what buying the product does (NShopManager.RewardProduct)
 			first.OnClickRewardPass();
 			Assert.Equal(50, (int)Saved()["CLOUD_USER_GEM_CASH"]);
+		}
+
+		[Fact]
+		public void WithoutServerTime_AttendanceAndCastlePassStayClosed()
+		{
+			NewAccount(serverTimeFetched: false);
+			UIAttendanceBeginner attendance = Attendance();
+			CastlePass();
+			Assert.True(TimeManager.isExpiredServerTime);
+
+			UIAttendanceBeginner.RequestOpen();
+			UICastlePass.RequestOpen();
+
+			Assert.False(attendance.isOpend);
+			Assert.False(UICastlePass.GetPopup().isOpend);
+			Assert.True(UIDialogOk.GetPopup().isOpend);  // "server time sync failed"
+			Assert.Equal(1000.0, (double)Saved()["CLOUD_USER_GOLD"]);
 		}
 
 		//============================================
@@ -257,19 +267,23 @@ namespace Tests
 			UIOptions options = Ui<UIOptions>("m_togFrame", new GameObject("frame").AddComponent<Michsky.UI.ModernUIPack.HorizontalSelector>());
 			UIButtonCameraSet top = Ui<UIButtonCameraSet>("m_bChangeCamera", true, "m_szCamName", "TOP");
 
-			options.OnClickSound(false);
-			options.OnClickMusic(false);
-			options.OnClickShadow(false);
-			options.OnClickEffect(false);
+			bool sound = SoundObjectBase.IsOn(SoundObjectBase.TYPE.SOUNDS), music = SoundObjectBase.IsOn(SoundObjectBase.TYPE.MUSIC);
+			bool shadow = UnitObjectManager.isUseShadow.Value, effects = NUserManager.optUseEffects.Value;
+			NUserManager.selectedLobbyCamera.Value = "QUARTER";    // the prefs statics outlive a test
 			FrameRateManager.currentFrameRate.Value = 30;
+
+			options.OnClickSound();                      // each switch flips its setting
+			options.OnClickMusic();
+			options.OnClickShadow();
+			options.OnClickEffect();
 			options.OnClickFrameRateNext();
 			top.OnClick();
 
 			JObject saved = Saved();
-			Assert.Equal(0, (int)saved["SOUNDS"]);
-			Assert.Equal(0, (int)saved["MUSIC"]);
-			Assert.Equal(0, (int)saved["PREFS_USE_SHADOW"]);
-			Assert.Equal(0, (int)saved["PREFS_OPTION_USE_EFFECTS"]);
+			Assert.Equal(sound ? 0 : 1, (int)saved["SOUNDS"]);
+			Assert.Equal(music ? 0 : 1, (int)saved["MUSIC"]);
+			Assert.Equal(shadow ? 0 : 1, (int)saved["PREFS_USE_SHADOW"]);
+			Assert.Equal(effects ? 0 : 1, (int)saved["PREFS_OPTION_USE_EFFECTS"]);
 			Assert.Equal(40, FrameRateManager.currentFrameRate.Value);
 			Assert.Equal("40", saved["PREFS_FRAME_RATE"].ToString());
 			Assert.Equal("TOP", (string)saved["PREFS_LOBBY_CAMERA"]);
@@ -309,13 +323,19 @@ namespace Tests
 			var x15 = Ui<UIButtonPlaySpeed>("m_iBattleSpeedIndex", 1);
 			var x2 = Ui<UIButtonPlaySpeed>("m_iBattleSpeedIndex", 2);     // needs the speed ticket (shop)
 			UIScreenSaver saver = Ui<UIScreenSaver>("m_sliderUnlock", new GameObject("unlock").AddComponent<Slider>());
+			NUserManager.battleSpeed.Value = 0;          // the prefs statics outlive a test
 
 			x15.OnClick();
 			Assert.Equal(1.5f, Time.timeScale);
 			Assert.Equal(1, (int)Saved()["PREFS_BATTLE_PLAY_SPEED"]);
-			x2.OnClick();
+			x2.OnClick();                                // no ticket: refused
 			Assert.Equal(1.5f, Time.timeScale);
 			Assert.Equal(1, (int)Saved()["PREFS_BATTLE_PLAY_SPEED"]);
+			NUserManager.AddMoney(CURRENCY.SPEED_UP, 60, "test");   // a 60-minute ticket, as attendance day 6 pays it
+			x2.OnClick();
+			Assert.Equal(2f, Time.timeScale);
+			Assert.Equal(2, (int)Saved()["PREFS_BATTLE_PLAY_SPEED"]);
+			Assert.NotNull(Saved()["CLOUD_SPEED_SEASON_TICKET_END"]);
 
 			FrameRateManager.currentFrameRate.Value = 60;
 			Ui<UIButtonScreenSaver>().OnClickScreenSaver();

@@ -12,7 +12,7 @@ namespace ObvaTro
     [Serializable]
     public class SyletoTimeServer : ITime
     {
-        public const string Uri = "https://time-server.example/getTime";
+        public static string Uri { get { return System.Environment.GetEnvironmentVariable("FENBETIA_TIME_URL") ?? "https://time-server.example/getTime"; } }
 
         public string currentDateTime;
 

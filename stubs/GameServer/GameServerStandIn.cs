@@ -1,7 +1,7 @@
 // Stand-in for the game's server (a game's server is not rebuilt): a plain WebSocket server on loopback. It keeps
 // players and guilds in memory and answers each action of FenbeTia/NetworkManager.cs with {action, result:"true"} plus
 // the keys its Recv* classes read, or {action, result:"false", reason} with the reason text the client tests for.
-// Seasons are weeks (from Monday 00:00 on Clock); a guild's wave is the waves its members gained while in it.
+// It also answers GET /getTime as the time server does. Seasons are weeks (from Monday 00:00 on Clock); a guild's wave is the waves its members gained while in it.
 // Built on System.Net's HttpListener/WebSocket: the WebSocketSharp package's own server drops a message that comes
 // right after the handshake on .NET (its WebSocket.open calls Delegate.BeginInvoke, which .NET does not support).
 using System;
@@ -109,6 +109,14 @@ namespace GameServer
 				if (context.Request.IsWebSocketRequest)
 				{
 					_ = Serve(context);
+				}
+				else if (context.Request.Url.AbsolutePath == "/getTime")
+				{
+					// the publisher's time server (ObvaTro/JSONNetTypes.cs SyletoTimeServer): the current UTC time
+					byte[] body = Encoding.UTF8.GetBytes("{\"currentDateTime\":\"" + Clock().ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ssZ") + "\"}");
+					context.Response.ContentType = "application/json";
+					context.Response.OutputStream.Write(body, 0, body.Length);
+					context.Response.Close();
 				}
 				else
 				{
