@@ -31,14 +31,17 @@ namespace Tests
 			public string[] spawnBossNames => new string[0];
 		}
 
+		/// <summary>The day the time server (the server stand-in) answers, so the castle pass season is one the table holds.</summary>
+		static readonly DateTime Today = new DateTime(2027, 3, 10, 12, 0, 0, DateTimeKind.Utc);
+
 		/// <summary>
-		/// A new install: SDK sign-in and load, then the managers as the scenes hold them. serverTimeFetched is the
-		/// device's record of its last server-time fetch (an hour ago, or never); the time servers are unreachable here.
+		/// A new install: SDK sign-in and load, then the managers as the scenes hold them. TimeManager fetches the time
+		/// from the server stand-in, or with timeServer false from the game's own address, which is unreachable here.
 		/// </summary>
-		static void NewAccount(bool serverTimeFetched = true)
+		static void NewAccount(bool timeServer = true)
 		{
 			TestGame.Fresh();
-			EncryptPrefs.SetLong("PREFS_LAST_FETCHED_SERVER_TIME", serverTimeFetched ? DateTime.UtcNow.AddHours(-1).Ticks : 0L);
+			EncryptPrefs.SetLong("PREFS_LAST_FETCHED_SERVER_TIME", 0L);    // never fetched (the static keeps an earlier test's)
 			ObnenorSDKManager.LogIn();
 			CloudValue.ReqPullLocal();
 			// a missing key keeps the value in memory: every saved value back to its default, and the statics read below
@@ -56,13 +59,27 @@ namespace Tests
 			NUserManager.isInitialized.value = false;
 			Set(typeof(NGameController), "s_eGameState", GameState.BattleReady);
 			TimeManager.SetTimeBaseScale(1f);
-			new GameObject("TimeManager").AddComponent<TimeManager>();
-			new GameObject("UserManager").AddComponent<NUserManager>();
-			new GameObject("AttendanceManager").AddComponent<AttendanceManager>();
-			new GameObject("MissionManager").AddComponent<MissionManager>();
-			Ui<UIDialogOk>();
-			StandIn.RunFrames(2);
+			string url = Environment.GetEnvironmentVariable("FENBETIA_TIME_URL");
+			using (var server = new GameServer.GameServerStandIn(0) { Clock = () => Today })
+			{
+				if (timeServer)
+				{
+					server.Start();
+					Environment.SetEnvironmentVariable("FENBETIA_TIME_URL", "http://127.0.0.1:" + server.Port + "/getTime");
+				}
+				try
+				{
+					new GameObject("TimeManager").AddComponent<TimeManager>();
+					new GameObject("UserManager").AddComponent<NUserManager>();
+					new GameObject("AttendanceManager").AddComponent<AttendanceManager>();
+					new GameObject("MissionManager").AddComponent<MissionManager>();
+					Ui<UIDialogOk>();
+					StandIn.RunFrames(2);
+				}
+				finally { Environment.SetEnvironmentVariable("FENBETIA_TIME_URL", url); }
+			}
 			Assert.True(NUserManager.isInitialized.value);
+			Assert.Equal(!timeServer, TimeManager.isExpiredServerTime);
 		}
 
 		/// <summary>A component as a scene holds it: a popup gets its root; fields are set before Awake.</summary>
@@ -148,7 +165,6 @@ namespace Tests
 		{
 			NewAccount();
 			UIAttendanceBeginner popup = Attendance();
-			Assert.False(TimeManager.isExpiredServerTime);
 
 			UIAttendanceBeginner.RequestOpen();
 			Assert.True(popup.isOpend);
@@ -221,10 +237,9 @@ namespace Tests
 		[Fact]
 		public void WithoutServerTime_AttendanceAndCastlePassStayClosed()
 		{
-			NewAccount(serverTimeFetched: false);
+			NewAccount(timeServer: false);
 			UIAttendanceBeginner attendance = Attendance();
 			CastlePass();
-			Assert.True(TimeManager.isExpiredServerTime);
 
 			UIAttendanceBeginner.RequestOpen();
 			UICastlePass.RequestOpen();
