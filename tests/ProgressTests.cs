@@ -41,7 +41,6 @@ namespace Tests
 		static void NewAccount(bool timeServer = true)
 		{
 			TestGame.Fresh();
-			EncryptPrefs.SetLong("PREFS_LAST_FETCHED_SERVER_TIME", 0L);    // never fetched (the static keeps an earlier test's)
 			ObnenorSDKManager.LogIn();
 			CloudValue.ReqPullLocal();
 			// a missing key keeps the value in memory: every saved value back to its default, and the statics read below
@@ -53,6 +52,7 @@ namespace Tests
 			Set(typeof(NUserManager), "s_userLevelData", null);
 			Set(typeof(NUserManager), "s_iExitCount", 0);
 			Set(typeof(MissionManager), "s_datePassEnd", DateTime.MinValue);
+			Set(typeof(TimeManager), "s_dateLastFetched", new PrefsDateTime("PREFS_LAST_FETCHED_SERVER_TIME", DateTime.MinValue));
 			NUserManager.playerLevel.Value = 0;
 			NUserManager.isAutoPlay.Value = false;
 			NUserManager.isScreenSave.Value = false;
@@ -74,7 +74,7 @@ namespace Tests
 					new GameObject("AttendanceManager").AddComponent<AttendanceManager>();
 					new GameObject("MissionManager").AddComponent<MissionManager>();
 					Ui<UIDialogOk>();
-					StandIn.RunFrames(2);
+					StandIn.RunFrames(5);                // the time fetch ends within a few frames
 				}
 				finally { Environment.SetEnvironmentVariable("FENBETIA_TIME_URL", url); }
 			}
@@ -142,7 +142,7 @@ namespace Tests
 			NewAccount();
 			Assert.Equal(1, (int)NUserManager.playerLevel);
 
-			NUserManager.AddMoney(CURRENCY.PLAYER_EXP, 350, "test");   // levels 2 and 3 (totals 100, 300)
+			NUserManager.AddMoney(CURRENCY.PLAYER_EXP, 350, "test");   // past the totals of levels 1 and 2 (100, 300)
 
 			JObject saved = Saved();
 			Assert.Equal(3, (int)NUserManager.playerLevel);
