@@ -230,9 +230,8 @@ namespace Tests
 		[Fact]
 		public void GuildCreate_PaysGoldPrice_NotEnoughGoldRefused()
 		{
-			if (NRewardSettings.data.priceGuildCreate.isEmpty)	// no RewardSettings shipped: a plain gold price
-				JsonUtility.FromJsonOverwrite("{\"m_priceGuildCreate\":{\"m_eType\":" + (int)CURRENCY.GOLD + ",\"m_lAmount\":5000}}", NRewardSettings.data);
 			CurrencyAmount price = NRewardSettings.data.priceGuildCreate;
+			Assert.Equal(CURRENCY.GOLD, price.type);
 			while (NUserManager.currentStage < NCastleSettings.data.guildCreateStage)
 				NUserManager.ClearStage();
 			NUserManager.AddMoney(price.type, price.amount - 1 - NUserManager.GetUserMoney(price.type));

@@ -74,7 +74,7 @@ namespace UnityEngine
 		}
 
 		// As a component made in the editor: its serialized arrays, lists, events and [Serializable] classes are never null.
-		static void FillSerialized(object o, int depth)
+		internal static void FillSerialized(object o, int depth)
 		{
 			if (depth > 3 || o.GetType().Assembly == typeof(Object).Assembly) return;
 			foreach (var f in Object.SerializedFields(o.GetType()))
@@ -228,6 +228,7 @@ namespace UnityEngine
 		public static ScriptableObject CreateInstance(Type type)
 		{
 			var so = (ScriptableObject)Activator.CreateInstance(type, true);
+			GameObject.FillSerialized(so, 0);
 			var m = StandIn.Messages.Of(type);
 			StandIn.Call(so, m.Awake);
 			StandIn.Call(so, m.OnEnable);
