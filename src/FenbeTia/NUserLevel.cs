@@ -53,11 +53,6 @@ namespace FenbeTia
             get { return NUserLevel.s_table; }
         }
 
-        public static NUserLevel GetTableData(int argId)
-        {
-            return GetTableDataInternal(argId);
-        }
-
         /// <summary>
         /// Returns the first entry whose totalExp exceeds argExp, or the last non-null entry when
         /// none does (the top level), and null for an empty table. Table enumerates in the file's
