@@ -23,9 +23,6 @@ namespace Tests
 		{
 			TestGame.Fresh();
 			ObnenorSDKManager.LogIn();                 // the first call loads the save; later ones are already signed in
-			CloudValue.ReqPullLocal();                 // reads the new, empty save folder
-			NUserManager.castleLevel.Value = 0;        // a missing key keeps the old number: mark the account as new
-			NUserManager.isInitialized.value = false;
 			UIUnitSlotItem.ClearSelectedSlot();
 			new GameObject("UserManager").AddComponent<NUserManager>();
 			Set(new GameObject("HeroManager").AddComponent<NHeroManager>(), "m_defaultHeroes", new[] { Knight });

@@ -42,13 +42,7 @@ namespace Tests
 		{
 			TestGame.Fresh();
 			ObnenorSDKManager.LogIn();
-			CloudValue.ReqPullLocal();
-			// a missing key keeps the value in memory: every saved value back to its default, and the statics read below
-			foreach (Type t in typeof(NUserManager).Assembly.GetTypes())
-				if (!t.ContainsGenericParameters)
-					foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-						if (typeof(CloudValue).IsAssignableFrom(f.FieldType) && f.GetValue(null) is CloudValue v && v.GetType().GetProperty("defaultValue") is PropertyInfo d)
-							v.GetType().GetProperty("value").SetValue(v, d.GetValue(v));
+			// the statics read below, as a new process has them
 			Set(typeof(NUserManager), "s_userLevelData", null);
 			Set(typeof(NUserManager), "s_iExitCount", 0);
 			Set(typeof(MissionManager), "s_datePassEnd", DateTime.MinValue);
@@ -56,7 +50,6 @@ namespace Tests
 			NUserManager.playerLevel.Value = 0;
 			NUserManager.isAutoPlay.Value = false;
 			NUserManager.isScreenSave.Value = false;
-			NUserManager.isInitialized.value = false;
 			Set(typeof(NGameController), "s_eGameState", GameState.BattleReady);
 			TimeManager.SetTimeBaseScale(1f);
 			string url = Environment.GetEnvironmentVariable("FENBETIA_TIME_URL");

@@ -22,9 +22,6 @@ namespace Tests
 		public void FirstStartMakesTheAccountAndPlays_SecondStartLoadsIt()
 		{
 			TestGame.Fresh();
-			CloudValue.ReqPullLocal();                      // an earlier test's values go back to the empty save's,
-			NUserManager.castleLevel.Value = 0;             // but a missing key keeps the old number
-			NUserManager.isInitialized.value = false;
 			NTitleScene.isLoadingPlayScene.value = false;
 			string url = Environment.GetEnvironmentVariable("FENBETIA_SERVER_URL");
 			using (var server = new GameServerStandIn(0))

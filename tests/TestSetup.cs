@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Reflection;
+using FenbeTia;
+using ObvaTro.CloudOnce;
 using UnityEngine;
 using Xunit;
 
@@ -10,11 +13,21 @@ namespace Tests
 {
 	static class TestGame
 	{
-		/// <summary>Destroys every object of the stand-in and gives the prefs a new, empty save folder.</summary>
+		/// <summary>
+		/// A new install: destroys every object of the stand-in, gives the prefs a new, empty save folder and puts the
+		/// game's saved values back to their defaults (the load keeps a number in memory whose key the save lacks).
+		/// </summary>
 		public static void Fresh()
 		{
 			StandIn.Reset();
 			Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "fenbetia-tests", Guid.NewGuid().ToString("N"));
+			CloudValue.ReqPullLocal();
+			foreach (Type t in typeof(NUserManager).Assembly.GetTypes())
+				if (!t.ContainsGenericParameters)
+					foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+						if (typeof(CloudValue).IsAssignableFrom(f.FieldType) && f.GetValue(null) is CloudValue v && v.GetType().GetProperty("defaultValue") is PropertyInfo d && d.GetValue(v) is ValueType)
+							v.GetType().GetProperty("value").SetValue(v, d.GetValue(v));
+			NUserManager.isInitialized.value = false;
 		}
 	}
 }
