@@ -19,12 +19,19 @@ namespace Host
 			foreach (string arg in args)
 				if (arg == "--music") music = true;
 				else maxFrames = int.Parse(arg);
-			using (var server = new GameServer.GameServerStandIn(0))
+			// With FENBETIA_SERVER_URL set (a stand-in started alone), the game goes there; else the host starts one.
+			string url = Environment.GetEnvironmentVariable("FENBETIA_SERVER_URL");
+			using (var server = string.IsNullOrEmpty(url) ? new GameServer.GameServerStandIn(0) : null)
 			{
-				server.Start();
-				Environment.SetEnvironmentVariable("FENBETIA_SERVER_URL", server.Url);
-				Environment.SetEnvironmentVariable("FENBETIA_TIME_URL", "http://127.0.0.1:" + server.Port + "/getTime");
-				Debug.Log("Host: game server stand-in on " + server.Url + "; save folder " + Application.persistentDataPath);
+				if (server != null)
+				{
+					server.Start();
+					url = server.Url;
+					Environment.SetEnvironmentVariable("FENBETIA_SERVER_URL", url);
+				}
+				if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("FENBETIA_TIME_URL")))
+					Environment.SetEnvironmentVariable("FENBETIA_TIME_URL", url.Replace("ws://", "http://").TrimEnd('/') + "/getTime");
+				Debug.Log("Host: game server stand-in on " + url + "; save folder " + Application.persistentDataPath);
 
 				NUserManager.onFirstPlay.Add(OnFirstPlay);
 				int frames = Scenes.Run(maxFrames, music);
