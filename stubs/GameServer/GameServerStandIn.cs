@@ -187,6 +187,14 @@ namespace GameServer
 		static JObject Ok(string action) { return new JObject { ["action"] = action, ["result"] = "true" }; }
 		static JObject Fail(string action, string reason) { return new JObject { ["action"] = action, ["result"] = "false", ["reason"] = reason }; }
 
+		/// <summary>Why an action on one's own guild (by its master, with masterOnly) is refused, or null.</summary>
+		static string GuildRefusal(Player me, Guild guild, bool masterOnly)
+		{
+			if (me.guildId == 0) return "not guild member";
+			if (guild == null) return "no such guild";
+			return masterOnly && guild.master != me.id ? "not guild master" : null;
+		}
+
 		int CurrentSeason() { return (int)Math.Floor((Clock().Date - new DateTime(2024, 1, 1)).TotalDays / 7); }	// 2024-01-01 is a Monday
 
 		JObject Answer(string action, JObject req)
@@ -358,10 +366,8 @@ namespace GameServer
 					}
 
 				case "guild_exit":
-					if (me.guildId == 0)
-						return Fail(action, "not guild member");
-					if (guild == null)
-						return Fail(action, "no such guild");
+					if (GuildRefusal(me, guild, false) != null)
+						return Fail(action, GuildRefusal(me, guild, false));
 					if (guild.master == me.id && guild.members.Count > 1)
 						return Fail(action, "guild master cannot exit guild");
 					Leave(guild, me);
@@ -373,12 +379,8 @@ namespace GameServer
 						string targetId = (string)req["targetId"] ?? string.Empty;
 						Player target;
 						m_players.TryGetValue(targetId, out target);
-						if (me.guildId == 0)
-							return Fail(action, "not guild member");
-						if (guild == null)
-							return Fail(action, "no such guild");
-						if (guild.master != me.id)
-							return Fail(action, "not guild master");
+						if (GuildRefusal(me, guild, true) != null)
+							return Fail(action, GuildRefusal(me, guild, true));
 						if (target == null || target.guildId == 0)
 							return Fail(action, "target not guild member");
 						if (target.guildId != guild.id)
@@ -395,12 +397,8 @@ namespace GameServer
 
 				case "guild_change_info":
 					{
-						if (me.guildId == 0)
-							return Fail(action, "not guild member");
-						if (guild == null)
-							return Fail(action, "no such guild");
-						if (guild.master != me.id)
-							return Fail(action, "not guild master");
+						if (GuildRefusal(me, guild, true) != null)
+							return Fail(action, GuildRefusal(me, guild, true));
 						bool bChanged = false;
 						if (req["password"] != null && (string)req["password"] != guild.password) { guild.password = (string)req["password"] ?? string.Empty; bChanged = true; }
 						if (req["notice"] != null && (string)req["notice"] != guild.notice) { guild.notice = (string)req["notice"] ?? string.Empty; bChanged = true; }
@@ -434,10 +432,8 @@ namespace GameServer
 
 				case "guild_attend":
 					{
-						if (me.guildId == 0)
-							return Fail(action, "not guild member");
-						if (guild == null)
-							return Fail(action, "no such guild");
+						if (GuildRefusal(me, guild, false) != null)
+							return Fail(action, GuildRefusal(me, guild, false));
 						DateTime today = now.Date;
 						if (guild.attendDay != today)
 						{
