@@ -28,11 +28,16 @@ namespace Tests
 		public NetworkTests()
 		{
 			TestGame.Fresh();
+			CloseGameSocket();	// an earlier start's socket: its OnClose must not log this test out
 			m_server.Log = line => { lock (m_log) m_log.Add(line); };
 			m_server.Start();
 			Environment.SetEnvironmentVariable("FENBETIA_SERVER_URL", m_server.Url);
-			// the connection and log-in are statics: begin as a new app does (no socket, no cloud id yet)
+			// the connection, its queues and the log-in are statics: begin as a new app does (no socket, nothing
+			// queued from an earlier start, no cloud id yet)
 			SetStatic("s_ws", null);
+			SetStatic("s_queueRecvData", new Queue<string>());
+			SetStatic("s_queueMessages", new Queue<SendMessage>());
+			SetStatic("s_sendedMessages", new Dictionary<string, SendMessage>());
 			SetStatic("s_cloudID", string.Empty);
 			SetStatic("s_iGuildID", 0);
 			typeof(NetworkManager).GetField("s_eLoginState", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
@@ -44,10 +49,17 @@ namespace Tests
 
 		public void Dispose()
 		{
-			var ws = (WebSocketSharp.WebSocket)typeof(NetworkManager).GetField("s_ws", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
 			m_server.Stop();
 			Environment.SetEnvironmentVariable("FENBETIA_SERVER_URL", m_oldUrl);
-			SpinWait.SpinUntil(() => ws == null || ws.ReadyState == WebSocketSharp.WebSocketState.Closed, 2000);
+			CloseGameSocket();
+		}
+
+		static void CloseGameSocket()
+		{
+			var ws = (WebSocketSharp.WebSocket)typeof(NetworkManager).GetField("s_ws", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			if (ws == null) return;
+			ws.Close();
+			SpinWait.SpinUntil(() => ws.ReadyState == WebSocketSharp.WebSocketState.Closed, 2000);
 			Thread.Sleep(50);	// its OnClose runs right after
 		}
 
