@@ -6,6 +6,7 @@ using ObvaTro.CloudOnce;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Host.Scenes;
 
 namespace Tests
 {
@@ -21,17 +22,6 @@ namespace Tests
 			TimeManager.SetTimeScale(1f);
 			foreach (string name in new[] { "s_bFetchedFinished", "s_bSyncedServerTime", "s_bExpiredServerTime" })
 				typeof(TimeManager).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-		}
-
-		/// <summary>Sets a [SerializeField] as a scene file would (the field may be declared on a base class).</summary>
-		internal static void Set(object target, string field, object value)
-		{
-			for (Type t = target.GetType(); t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (f != null) { f.SetValue(target, value); return; }
-			}
-			throw new MissingFieldException(target.GetType().Name, field);
 		}
 
 		static Button AddButton(Component parent, string name, UnityEngine.Events.UnityAction onClick)

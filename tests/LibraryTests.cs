@@ -6,6 +6,7 @@ using ObvaTro.CloudOnce;
 using ObvaTro.ObservableType;
 using UnityEngine;
 using Xunit;
+using static Host.Scenes;
 
 namespace Tests
 {
@@ -106,13 +107,13 @@ namespace Tests
 			go.SetActive(false);
 			var localizer = go.AddComponent<StringLocalizer>();
 			// This build reads the Simplified Chinese column (StringLocalizer.currentLanguage).
-			EngineTests.Set(localizer, "m_textAsset", new TextAsset(
+			Set(localizer, "m_textAsset", new TextAsset(
 				"KEY_TEXT,TEXT_ENG,TEXT_CHI_CAN\r\n" +
 				"TXT_GOLD,Gold,\"Gold, \"\"shiny\"\"\"\r\n" +
 				"TXT_TWO,Two,\"line one\nline two\"\r\n" +
 				"TXT_ESC,Esc,a\\nb\r\n" +
 				"TXT_EMPTY,Empty,\r\n"));
-			EngineTests.Set(localizer, "m_textBannedWord", new TextAsset("TEXT_ENG,TEXT_CHI_CAN\nx,Bad\ny,\n"));
+			Set(localizer, "m_textBannedWord", new TextAsset("TEXT_ENG,TEXT_CHI_CAN\nx,Bad\ny,\n"));
 			try
 			{
 				go.SetActive(true);

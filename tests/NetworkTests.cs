@@ -14,6 +14,7 @@ using Syleto.Obnenor;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Host.Scenes;
 
 namespace Tests
 {
@@ -90,21 +91,6 @@ namespace Tests
 				Set(ui, (string)fields[i], fields[i + 1]);
 			StandIn.RunFrame();	// Start: the popup closes itself
 			return ui;
-		}
-
-		static void Set(object target, string name, object value)
-		{
-			for (Type t = target.GetType(); t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
-				if (f != null) { f.SetValue(target, value); return; }
-			}
-			throw new MissingFieldException(target.GetType().Name, name);
-		}
-
-		static T Get<T>(object target, string name)
-		{
-			return (T)target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
 		}
 
 		static T Ui<T>() where T : Component { return new GameObject(typeof(T).Name).AddComponent<T>(); }
