@@ -1,6 +1,7 @@
 // The start program: does Unity's part and no more. Starts the game server stand-in on loopback (also the time server)
 // and points the game at it, loads the title scene, runs the frame loop, taps start once it shows, and prints the log and a summary.
-// Usage: dotnet run --project host [frames] [--music]   (default 900 frames = 30 s of game time; the save: env FENBETIA_DATA or <bin>/save)
+// The frames run at the frame's length in real time, as in the engine.
+// Usage: dotnet run --project host [frames] [--music]   (default 900 frames = 30 s; the save: env FENBETIA_DATA or <bin>/save)
 using System;
 using System.Collections.Generic;
 using FenbeTia;
@@ -34,7 +35,7 @@ namespace Host
 				Debug.Log("Host: game server stand-in on " + url + "; save folder " + Application.persistentDataPath);
 
 				NUserManager.onFirstPlay.Add(OnFirstPlay);
-				int frames = Scenes.Run(maxFrames, music);
+				int frames = Scenes.Run(maxFrames, music, true);
 
 				Console.WriteLine();
 				Console.WriteLine("==== summary after " + frames + " frames" + (frames < maxFrames ? " (Application.Quit)" : ""));

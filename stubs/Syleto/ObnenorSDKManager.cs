@@ -2,7 +2,8 @@
 // Sign-in is local: the player id comes from the environment variable FENBETIA_PLAYER_ID, else "local-player".
 // The first sign-in loads the saved game from the local prefs (ObvaTro.CloudOnce.CloudValue) and raises onLoadComplete
 // (the game's values save themselves as they change). Rewarded videos are a plain ad stand-in like ObvaTro/ADX/AdManager.cs: always loaded,
-// and a show rewards and closes at once. Exit leaves quitting to the game; the cutout is the whole screen.
+// and a show rewards and closes at once. Exit is the SDK's exit: confirmed at once, it quits the application and
+// answers true (the exit is taken over); the cutout is the whole screen.
 using System;
 using System.Reflection;
 using System.Runtime.CompilerServices;
@@ -153,11 +154,13 @@ namespace Syleto.Obnenor
 		// Misc
 		//============================================
 		/// <summary>
-		/// False: the SDK shows no exit dialog of its own, so the game quits itself.
+		/// The SDK's exit, confirmed at once: the application quits, and true tells the game that the SDK took the
+		/// exit over.
 		/// </summary>
 		public static bool Exit()
 		{
-			return false;
+			Application.Quit();
+			return true;
 		}
 
 		/// <summary>

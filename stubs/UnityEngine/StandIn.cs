@@ -62,6 +62,7 @@ namespace UnityEngine
 				s_behaviours.RemoveAll(b => b.m_destroyed);
 				s_objects.RemoveAll(g => g.m_destroyed);
 				s_coroutines.RemoveAll(c => c.m_done);
+				Input.EndFrame();
 			}
 			finally { Time.s_inFixed = false; s_inFrame = false; }
 			if (Application.s_quitRequested) Quit();
@@ -90,6 +91,7 @@ namespace UnityEngine
 			s_objects.Clear(); s_behaviours.Clear(); s_coroutines.Clear(); s_destroyQueue.Clear();
 			s_prefabBuilders.Clear(); s_prefabs.Clear();
 			s_fixedStep = 0; s_quitDone = false; s_deferred = null;
+			Input.EndFrame();
 			Time.ResetState();
 			Application.ResetState();
 			SceneManager.ResetState();

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's screen, input and immediate-mode GUI statics (the Unity engine is not available here):
-// Screen, Input (no device: nothing is pressed; the host or a test may hand in touches), Event, GUI, TextEditor,
+// Screen, Input (no device: nothing is pressed; the host or a test may hand in touches and release a key), Event, GUI, TextEditor,
 // QualitySettings, StaticBatchingUtility, ScreenCapture, RectTransformUtility, AndroidJavaClass/Object, Gizmos.
 using System;
 using System.IO;
@@ -35,10 +35,12 @@ namespace UnityEngine
 
 	public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, KeypadEnter = 271 }
 
-	/// <summary>There is no device: no key is down and there are no touches unless SetTouches handed some in.</summary>
+	/// <summary>There is no device: no key is down and there are no touches unless SetTouches handed some in
+	/// or ReleaseKey released a key.</summary>
 	public static class Input
 	{
 		static Touch[] s_touches = new Touch[0];
+		static KeyCode s_keyUp = KeyCode.None;
 
 		/// <summary>For the host and tests: the touches that Input reports until the next call.</summary>
 		public static void SetTouches(params Touch[] touches) { s_touches = touches ?? new Touch[0]; }
@@ -48,7 +50,11 @@ namespace UnityEngine
 
 		public static bool GetKey(KeyCode key) { return false; }
 		public static bool GetKeyDown(KeyCode key) { return false; }
-		public static bool GetKeyUp(KeyCode key) { return false; }
+		public static bool GetKeyUp(KeyCode key) { return key != KeyCode.None && key == s_keyUp; }
+
+		/// <summary>For the host and tests: the key is released in the next frame; GetKeyUp reports it for that frame only.</summary>
+		public static void ReleaseKey(KeyCode key) { s_keyUp = key; }
+		internal static void EndFrame() { s_keyUp = KeyCode.None; }
 	}
 
 	public enum EventType { MouseDown = 0, MouseUp = 1, MouseDrag = 3, KeyDown = 4, KeyUp = 5, Repaint = 7, Layout = 8, Ignore = 11 }
