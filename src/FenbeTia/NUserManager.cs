@@ -290,6 +290,9 @@ namespace FenbeTia
 
             // 주간이용권
             UpdateSpeedSeasonTicket();
+
+            // 화면보호기
+            UpdateDetectInput();
         }
 
         //============================================
