@@ -107,6 +107,12 @@ namespace ObvaTro
 		
 		public void OnClickOpenVideo()
 		{
+			if (CheckRewardedTime() == false)
+			{
+				LogTimeLimit();
+				return;
+			}
+			
 			Syleto.Obnenor.ObnenorSDKManager.CallbackLoadedRV(OnVideoAvailable, OnVideoUnavailable);
 		}
 		
@@ -153,6 +159,7 @@ namespace ObvaTro
 		void OnRewardedVideo()
 		{
 			LogRewarded();
+			SetRewardedTime();
 			
 			m_bRewarded = true;
 			// Each handler unsubscribes after one call; the next show subscribes again.
