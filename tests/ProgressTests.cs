@@ -4,6 +4,7 @@ using System.Reflection;
 using FenbeTia;
 using Newtonsoft.Json.Linq;
 using ObvaTro;
+using ObvaTro.ADX;
 using ObvaTro.CloudOnce;
 using Syleto.Obnenor;
 using UnityEngine;
@@ -354,6 +355,26 @@ namespace Tests
 			Assert.Equal(60, Application.targetFrameRate);
 		}
 
+		[Fact]
+		public void ScreenSaver_TurnsOnAfterIdleAutoPlay_ATouchRestartsTheIdleTime()
+		{
+			NewAccount();
+			FrameRateManager.currentFrameRate.Value = 60;
+			NUserManager.AddMoney(CURRENCY.AUTO_PLAY, 2, "test");
+			NUserManager.StartAutoPlay();
+			StandIn.RunFrames(20 * 30);                  // 20 s idle
+			Input.SetTouches(new Touch());
+			StandIn.RunFrame();
+			Input.SetTouches();
+			StandIn.RunFrames(15 * 30);                  // 35 s in all, 15 s since the touch
+			Assert.False((bool)NUserManager.isScreenSave);
+			Assert.Equal(60, Application.targetFrameRate);
+
+			StandIn.RunFrames(16 * 30);                  // 31 s since the touch, past m_fEnterScreenSave (30 s)
+			Assert.True((bool)NUserManager.isScreenSave);
+			Assert.Equal(10, Application.targetFrameRate);
+		}
+
 		//============================================
 		// gold ad bonus
 		//============================================
@@ -379,6 +400,32 @@ namespace Tests
 
 			Assert.False(popup.isOpend);
 			Assert.InRange((double)Saved()["CLOUD_USER_GOLD"] - gold, 500, 1000);
+		}
+
+		[Fact]
+		public void RewardedVideo_ASecondWithinTheCooldownIsRefused_PlaysAfterIt()
+		{
+			NewAccount();
+			UIPopupRvLimit limit = Ui<UIPopupRvLimit>();
+			var video = new GameObject("WatchAd").AddComponent<UIButtonRV>();
+			int rewards = 0, limitIndex = -1;
+			video.Initialize(() => rewards++, "test");
+			EventEx.On<int, float> onLimit = (index, end) => limitIndex = index;
+			UIButtonRV.onLimitRewardedTime.Add(onLimit);
+			try
+			{
+				video.OnClickOpenVideo();
+				StandIn.RunFrames(30);                   // 1 s later
+				video.OnClickOpenVideo();
+				Assert.Equal(1, rewards);
+				Assert.Equal(1, limitIndex);             // the 3 s cooldown after the first reward
+				Assert.True(limit.isOpend);
+
+				StandIn.RunFrames(60);                   // 3 s after the first reward
+				video.OnClickOpenVideo();
+				Assert.Equal(2, rewards);
+			}
+			finally { UIButtonRV.onLimitRewardedTime.Delete(onLimit); }
 		}
 
 		//============================================

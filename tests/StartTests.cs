@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using FenbeTia;
 using GameServer;
+using ObvaTro;
 using ObvaTro.CloudOnce;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -21,16 +22,7 @@ namespace Tests
 		[Fact]
 		public void FirstStartMakesTheAccountAndPlays_SecondStartLoadsIt()
 		{
-			TestGame.Fresh();
-			NTitleScene.isLoadingPlayScene.value = false;
-			string url = Environment.GetEnvironmentVariable("FENBETIA_SERVER_URL");
-			using (var server = new GameServerStandIn(0))
-			{
-				server.Start();
-				Environment.SetEnvironmentVariable("FENBETIA_SERVER_URL", server.Url);
-				try { Host.Scenes.Run(120); }
-				finally { Environment.SetEnvironmentVariable("FENBETIA_SERVER_URL", url); }
-			}
+			Start(120);
 
 			Assert.Equal(1000.0, NUserManager.userGold.Value);
 			Assert.Equal(1, NUserManager.castleLevel.Value);
@@ -48,6 +40,43 @@ namespace Tests
 			Assert.DoesNotContain("onFirstPlay", output);
 			Assert.Contains("account: gold 1234, castle level 1, archer level 6, stage 1, heroes [" + heroes + "]", output);
 			Assert.Contains("scene: play,", output);
+		}
+
+		/// <summary>
+		/// The Back key, released in the title and in the play scene, goes through UIEventManager: an open popup takes
+		/// it first and closes (the title's data warning, the play scene's title popup); then the yes/no dialog hands the
+		/// exit to the SDK, which quits.
+		/// </summary>
+		[Fact]
+		public void BackKey_InTheTitleAndInThePlayScene_QuitsTheGame()
+		{
+			foreach (int frames in new[] { 0, 120 })     // the title (before the host taps start); the play scene
+				Start(frames, () =>
+				{
+					StandIn.RunFrames(1);
+					Assert.Equal(frames == 0 ? "title" : "play", SceneManager.GetActiveScene().name);
+					UIPopupBase open = Array.Find(UnityEngine.Object.FindObjectsOfType<UIPopupBase>(), p => p.isOpend);
+					Input.ReleaseKey(KeyCode.Escape);
+					Assert.Equal(10, StandIn.RunFrames(10));
+					Assert.False(open.isOpend);
+					Input.ReleaseKey(KeyCode.Escape);
+					Assert.Equal(1, StandIn.RunFrames(10));      // Application.Quit in the frame of the release, no frame after it
+				});
+		}
+
+		/// <summary>A new install started by the host's scenes for the given frames, then the rest of the test, against a game server stand-in.</summary>
+		static void Start(int frames, Action then = null)
+		{
+			TestGame.Fresh();
+			NTitleScene.isLoadingPlayScene.value = false;
+			string url = Environment.GetEnvironmentVariable("FENBETIA_SERVER_URL");
+			using (var server = new GameServerStandIn(0))
+			{
+				server.Start();
+				Environment.SetEnvironmentVariable("FENBETIA_SERVER_URL", server.Url);
+				try { Host.Scenes.Run(frames); then?.Invoke(); }
+				finally { Environment.SetEnvironmentVariable("FENBETIA_SERVER_URL", url); }
+			}
 		}
 
 		static string RunHost(string saveFolder)

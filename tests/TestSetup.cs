@@ -28,6 +28,9 @@ namespace Tests
 						if (typeof(CloudValue).IsAssignableFrom(f.FieldType) && f.GetValue(null) is CloudValue v && v.GetType().GetProperty("defaultValue") is PropertyInfo d && d.GetValue(v) is ValueType)
 							v.GetType().GetProperty("value").SetValue(v, d.GetValue(v));
 			NUserManager.isInitialized.value = false;
+			// the rewarded videos' cooldown, measured on the frame loop's clock, which the reset starts again
+			typeof(ObvaTro.UIButtonRV).GetField("s_iRewardedIndex", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 0);
+			typeof(ObvaTro.UIButtonRV).GetField("s_fFirstRewardedTime", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 0f);
 		}
 	}
 }
