@@ -28,6 +28,8 @@ namespace Tests
 						if (typeof(CloudValue).IsAssignableFrom(f.FieldType) && f.GetValue(null) is CloudValue v && v.GetType().GetProperty("defaultValue") is PropertyInfo d && d.GetValue(v) is ValueType)
 							v.GetType().GetProperty("value").SetValue(v, d.GetValue(v));
 			NUserManager.isInitialized.value = false;
+			// a new process starts in GameState.None; set past the property, so onGameState is not raised
+			typeof(NGameController).GetField("s_eGameState", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, GameState.None);
 			// the rewarded videos' cooldown, measured on the frame loop's clock, which the reset starts again
 			typeof(ObvaTro.UIButtonRV).GetField("s_iRewardedIndex", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 0);
 			typeof(ObvaTro.UIButtonRV).GetField("s_fFirstRewardedTime", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 0f);
