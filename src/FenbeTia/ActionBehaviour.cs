@@ -39,6 +39,8 @@ namespace FenbeTia
 
                 fx.Despawn();
             }
+
+            _effectComponentList.Clear();
         }
 
         #region Private or Protected Methods
