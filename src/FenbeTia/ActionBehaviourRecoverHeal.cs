@@ -32,7 +32,7 @@ namespace FenbeTia
             if(recoverSum > 0)
             {
                 // The spell bonus applies only to spell cards; e.g. 0.2 adds 20%.
-                var spellCardExtraPower = (arg.Actor.IncreaseSpellAbility > 0 && arg.SkillActionType == SkillActionType.SpellCard) ? arg.Actor.IncreaseSpellAbility : 0;
+                var spellCardExtraPower = (arg.Actor != null && arg.Actor.IncreaseSpellAbility > 0 && arg.SkillActionType == SkillActionType.SpellCard) ? arg.Actor.IncreaseSpellAbility : 0;
                 if (recoverDesc.HealType == HealType.Percent){
                     foreach (var target in arg.Targets){
                         if(target == null)
