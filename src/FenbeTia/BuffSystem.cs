@@ -216,7 +216,11 @@ namespace FenbeTia
 				for (int i = 0; i < count; i++)
 				{
 					Transform effectTf = _effectTfs[i];
-					effectTf.GetComponent<NEffectComponent>().Despawn();
+					NEffectComponent effectComp = effectTf.GetComponent<NEffectComponent>();
+					if (effectComp != null)
+						effectComp.Despawn();
+					else
+						NPoolManager.DespawnEffect(effectTf);
 				}
 				_effectTfs.Clear();
 			}
@@ -345,6 +349,10 @@ namespace FenbeTia
 					yield return NGameController.ProcessWaitSeconds(delaySeconds);
 				}
 
+				// A HideEffects during the delay has already returned the effect to the pool.
+				if (!_effectTfs.Contains(tf))
+					yield break;
+
 				// The target may have died during the spawn or the delay; the effect goes back to
 				// the pool instead of being attached.
 				if (target.IsDeadOrDespawned)
@@ -354,7 +362,9 @@ namespace FenbeTia
 					yield break;
 				}
 
-				NEffectComponent effectComponent = tf.GetComponent<NEffectComponent>() ?? tf.gameObject.AddComponent<NEffectComponent>();
+				NEffectComponent effectComponent = tf.GetComponent<NEffectComponent>();
+				if (effectComponent == null)
+					effectComponent = tf.gameObject.AddComponent<NEffectComponent>();
 				effectComponent.Init(desc, arg.Actor, arg.SkillActionType, target, arg.Position, arg.Direction);
 			}
 		}
@@ -511,7 +521,7 @@ namespace FenbeTia
 				data.Description.ActionTickSeconds = actionTickSeconds;
 			}
 
-			if (!NameToBuffMap.ContainsKey(desc.Name) && !desc.ChangeModelScale.NearlyEqual(0f))
+			if (!NameToDebuffMap.ContainsKey(desc.Name) && !desc.ChangeModelScale.NearlyEqual(0f))
 			{
 				Target.SetModelScaleOnAddBuff(desc.ChangeModelScale);
 			}
@@ -550,6 +560,10 @@ namespace FenbeTia
 
 		public void RemoveBuff(string buffName, bool includeNotRemovable)
 		{
+			if (!includeNotRemovable && NameToBuffMap.TryGetValue(buffName, out BuffData existing) && existing.Description.IsNotRemovable)
+			{
+				return;
+			}
 			if (!RemoveBuffInternal(buffName, out BuffData data))
 			{
 				return;
@@ -622,6 +636,10 @@ namespace FenbeTia
 
 		public void RemoveDebuff(string debuffName, bool includeNotRemovable)
 		{
+			if (!includeNotRemovable && NameToDebuffMap.TryGetValue(debuffName, out BuffData existing) && existing.Description.IsNotRemovable)
+			{
+				return;
+			}
 			if (!RemoveDebuffInternal(debuffName, out BuffData data))
 			{
 				return;
