@@ -56,7 +56,7 @@ namespace FenbeTia
         /// <summary>
         /// 끊길 수 있는가? (예. 스킬 사용 중 Cancel) (이게 false이면, Cancel되도 계속 유지됨)
         /// </summary>
-        [DefaultValue(false)]
+        [DefaultValue(true)]
         public bool IsCancelable = true;
 
         /// <summary>
