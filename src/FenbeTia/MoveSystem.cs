@@ -48,6 +48,7 @@ namespace FenbeTia
 
         public void Reset()
         {
+            _state?.OnStateChanged();
             _state = null;
         }
         
