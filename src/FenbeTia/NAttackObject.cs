@@ -865,9 +865,9 @@ namespace FenbeTia
 				}
 			}
 
-			// The position is only committed when no ground hit occurred; a ground hit leaves the
-			// shot where it was.
-			if(CollisionCheck(nextPos))
+			// The position is committed unless a ground hit destroyed the shot; a destroying
+			// ground hit leaves the shot where it was.
+			if(CollisionCheck(nextPos) || IsDestroyed == false)
 			{
 				Tf.position = nextPos;
 			}
