@@ -512,7 +512,8 @@ namespace FenbeTia
 			}
 
 			AddStorage(argIncomes);
-			EffectManager.ShowEffect("conquestIncome", PlayScene.castle.transform.position + new Vector3(0f, 5f, 5f), 3f);
+			if(PlayScene.castle != null)
+				EffectManager.ShowEffect("conquestIncome", PlayScene.castle.transform.position + new Vector3(0f, 5f, 5f), 3f);
 			// Cleared last, so UpdateIncome stays blocked until the storage has been credited.
 			m_coActionIncomeCarriage = null;
 		}
