@@ -123,6 +123,7 @@ namespace FenbeTia
 			s_fTotalHeal = 0f;
 			s_dicDamageMeter.Clear();
 			s_earnGold = 0;
+			s_earnExp = 0;
 
 			onClear.Call();
 		}
@@ -130,7 +131,7 @@ namespace FenbeTia
 
 		#region Event Callback
 		/// <summary>
-		/// Meters and gold reset at the start of each stage.
+		/// Meters, gold and experience reset at the start of each stage.
 		/// </summary>
 		private void OnStartStage(IStageData argStage, int argStageNo)
 		{
