@@ -48,7 +48,7 @@ namespace FenbeTia
                 return;
             }
 
-            s_iDungeonKey.UsePoint(-argAmount);
+            s_iDungeonKey.UsePoint(argAmount);
         }
 
         public static void AddDungeonKey(int argAmount)
