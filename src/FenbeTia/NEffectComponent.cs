@@ -114,6 +114,7 @@ namespace FenbeTia
             // by MoveSpeed.
             if (parent == null)
             {
+                Parent = null;
                 Vector3 basePosition;
 
                 switch (desc.BasePositionType)
