@@ -127,9 +127,9 @@ namespace FenbeTia
         {
             Time.fixedDeltaTime = fixedDeltaTime;
             GameControlTick = 0;
-            // The cast truncates, so a quotient just under 30 gives 29. OnFixedUpdate divides by
+            // Rounded, so a quotient just under 30 gives 30. OnFixedUpdate divides by
             // this value, so it must be set before the first tick.
-            OneSecondsTickCount = (int)(1.0f / Time.fixedDeltaTime);
+            OneSecondsTickCount = Mathf.RoundToInt(1.0f / Time.fixedDeltaTime);
         }
 
 		public static int GetGameControlTick(float timeAfter)
