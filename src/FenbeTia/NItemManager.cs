@@ -571,7 +571,7 @@ namespace FenbeTia
                 for (int i = 0, cnt = argMaterials.Count;i < cnt;i++)
                 {
                     UserEquipItem userEquip = GetUserEquipItem(argMaterials[i]);
-                    if (userEquip == null)
+                    if (userEquip == null || argMaterials.IndexOf(argMaterials[i]) != i)
                     {
                         onItemMergeFailed.Call(ITEM_MERGE_ERROR.NOT_ENOUGH_MATERIAL);
                         return false;
