@@ -114,10 +114,7 @@ namespace FenbeTia
                 .Where(tf => tf.GetComponent<Animator>() == null)
                 .Select(tf => tf.gameObject).ToArray();
 
-            foreach (GameObject obj in objTfs)
-            {
-                StaticBatchingUtility.Combine(obj);
-			}
+            StaticBatchingUtility.Combine(objTfs, m_mapObjects.gameObject);
 		}
 
 		/// <summary>

@@ -125,7 +125,7 @@ namespace UnityEngine
 	public static class StaticBatchingUtility
 	{
 		/// <summary>Batching is a drawing optimisation; there is no drawing, so nothing changes.</summary>
-		public static void Combine(GameObject staticBatchRoot) { }
+		public static void Combine(GameObject[] gos, GameObject staticBatchRoot) { }
 	}
 
 	/// <summary>Nothing is rendered, so a capture is a blank image of the screen's size.</summary>
