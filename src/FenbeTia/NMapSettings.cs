@@ -65,8 +65,13 @@ namespace FenbeTia
 			// 현재 맵과 동일하면 리턴
 			if (s_currentMapType == argMapType)
 			{
-				// The requested map is already current, so the callback still runs right away and
-				// no change event fires.
+				// The requested map is already current, so a pending change is cancelled, the
+				// callback still runs right away and no change event fires.
+				if (instance != null && instance.m_coMapChanging != null)
+				{
+					instance.StopCoroutine (instance.m_coMapChanging);
+					instance.m_coMapChanging = null;
+				}
 				if (argOnComplete != null)
 				{
 					argOnComplete ();
@@ -96,10 +101,10 @@ namespace FenbeTia
 		/// <param name="argMapType">ArgMap type.</param>
 		private void SetMapType (NMapType argMapType)
 		{
-			// A null type is ignored, and reselecting the current type is a no-op that raises no
-			// event.
+			// A null type is ignored, and reselecting the current type and map is a no-op that
+			// raises no event.
 			if (argMapType == null) return;
-			if (s_currentMapType == argMapType.type)
+			if (s_currentMapType == argMapType.type && s_mapInstance == argMapType.mapInstance)
 			{
 				return;
 			}
@@ -368,6 +373,8 @@ namespace FenbeTia
 			base.OnDestroy ();
 
 			UIUnitSlotItem.selectedSlot.DelObserver (OnSelectedSlot);
+
+			s_mapInstance = null;
 		}
 
 		#region ----- CachedMonoBehaviour -----
