@@ -313,11 +313,13 @@ namespace FenbeTia {
             Transform tf = spawnRequest.Result;
 
             // Disable TrailRenderer
-            UnityUtility.DisableTrailRenderersInChildren(tf);
+            if (tf != null) {
+                UnityUtility.DisableTrailRenderersInChildren(tf);
+            }
 
             result.Invoke(spawnRequest.Result);
             
-            DebugEmpty.LogFormat("NPoolManager.ProcessSpawnEffect({0})", tf.name);
+            DebugEmpty.LogFormat("NPoolManager.ProcessSpawnEffect({0})", tf != null ? tf.name : resourceName);
         }
 
         /// <summary>
