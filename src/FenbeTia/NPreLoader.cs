@@ -353,18 +353,18 @@ namespace FenbeTia {
         }
 
         /// <summary>
-        /// 경로구분자 문자열을 '\\' 또는 '/'의 맨 뒤에 붙여주는 함수(현재 지원하는 OS에 동적대응하며 이미 그것들 중 하나가 맨 뒤에 있는 경우 그대로 반환된다.) 
+        /// 경로구분자 '/'를 맨 뒤에 붙여주는 함수(이미 맨 뒤에 있는 경우 그대로 반환된다.) 
         /// </summary>
         /// <param name="str">대상 문자열보다.</param>
         /// <returns>알맞게 수정된 문자열</returns>
         private static string AppendSeparator(string str)
         {
-            // Only Path.DirectorySeparatorChar counts as a trailing separator. A null or empty
+            // Only '/' counts as a trailing separator. A null or empty
             // path comes back unchanged, so the resource resolves at the Resources root.
-            if (string.IsNullOrEmpty(str) || str[str.Length - 1] == Path.DirectorySeparatorChar)
+            if (string.IsNullOrEmpty(str) || str[str.Length - 1] == '/')
                 return str;
 
-            return str + Path.DirectorySeparatorChar;
+            return str + '/';
 
         }
 
