@@ -50,6 +50,7 @@ namespace FenbeTia
 				case CURRENCY.ITEM_UPGRADE_STONE: return m_itemUpgradeStone;
 				case CURRENCY.RAID_KEY			: return m_raidKey;
 				case CURRENCY.GEM				: return m_gem;
+				case CURRENCY.CASH				: return m_cash;
 				}
 
 				return null;
