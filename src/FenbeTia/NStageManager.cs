@@ -707,7 +707,7 @@ namespace FenbeTia
 
 					// First cycle example: with m_iRaidQueueLastTick 300, an entry at 120 is
 					// re-queued at 420.
-					peek.SetSpawnTick(currentCycleOffset + peek.tick);
+					peek.SetSpawnTick(m_iRaidQueueLastTick + peek.tick);
 					m_queueSpawns.Enqueue(peek);
 				}
 				
