@@ -444,6 +444,10 @@ namespace FenbeTia
                 yield return NGameController.ProcessWaitSeconds(delaySeconds);
             }
 
+            // A HideEffect during the delay has already returned the effect to the pool.
+            if (!_effectTfs.Contains(tf))
+                yield break;
+
             // If the target died during the delay, return the effect to the pool and drop it from
             // the list instead of attaching it.
             if (target.IsDeadOrDespawned)
@@ -454,7 +458,9 @@ namespace FenbeTia
             }
 
             // A pooled effect may already carry the component; it is added only when missing.
-            var effectComp = tf.GetComponent<NEffectComponent>() ?? tf.gameObject.AddComponent<NEffectComponent>();
+            var effectComp = tf.GetComponent<NEffectComponent>();
+            if (effectComp == null)
+                effectComp = tf.gameObject.AddComponent<NEffectComponent>();
             effectComp.Init(desc, arg.Actor, arg.SkillActionType, target, arg.Position, arg.Direction, null);
         }
 
@@ -462,7 +468,11 @@ namespace FenbeTia
         {
             foreach (var effectTf in _effectTfs)
             {
-                effectTf.GetComponent<NEffectComponent>().Despawn();
+                var effectComp = effectTf.GetComponent<NEffectComponent>();
+                if (effectComp != null)
+                    effectComp.Despawn();
+                else
+                    NPoolManager.DespawnEffect(effectTf);
             }
 
             // Clearing the list keeps later hides from despawning the same transforms twice.
