@@ -213,7 +213,10 @@ namespace FenbeTia
 
             _currentFoundationAnimation = null;
 
-            FoundatationModelAnimation.Stop();
+            if (_foundationModelInfo != null && FoundatationModelAnimation != null)
+            {
+                FoundatationModelAnimation.Stop();
+            }
         }
 
         private void PlayFoundationModelAnimation(AnimationInfo info)
