@@ -147,6 +147,7 @@ namespace FenbeTia
         private float _modelScale = 1f;
 
         private int m_iUnitID;
+        private int m_iOriginalUnitID;
         private Unit m_unitData;
 
         private Vector3 m_posSpawn = Vector3.zero; // 출진 위치. 유닛 사망시 리스트에서 사라지지 않고 잔존해 있어야함.
@@ -253,7 +254,7 @@ namespace FenbeTia
         {
             get
             {
-                return m_iUnitID;
+                return m_iOriginalUnitID;
             }
         }
 
@@ -2724,7 +2725,9 @@ namespace FenbeTia
                 return;
             }
 
+            int originalUnitId = OriginalUnitId;
             InitUnitOnce(originalUnit, 0f);
+            m_iOriginalUnitID = originalUnitId;
 
             StatusSystem.OnPolyMorphed(polymorphCcDesc.PolymorphUnitId);
             
@@ -3451,7 +3454,10 @@ namespace FenbeTia
             m_unitData = argUnitData;
 
             if (argUnitData != null)
+            {
                 m_iUnitID = argUnitData.Id;
+                m_iOriginalUnitID = argUnitData.Id;
+            }
         }
 
         public virtual void Init(int argID, int argLayer, TeamSide argTeam, int argUnitLevel)
