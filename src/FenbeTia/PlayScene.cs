@@ -100,6 +100,8 @@ namespace FenbeTia
 
             NMapObjectBase.onActive.Delete(OnMapObjectActive);
             NUserManager.isInitialized.DelObserver(OnUserInitialized);
+
+            sceneState = SceneState.InitialState;
         }
 
         void Start()
