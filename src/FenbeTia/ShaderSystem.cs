@@ -236,7 +236,7 @@ namespace FenbeTia
                     --_shaderTypeCounterMap[flag];
                 }
 
-                if (_shaderTypeCounterMap[flag] == 0)
+                if (!_shaderTypeCounterMap.ContainsKey(flag) || _shaderTypeCounterMap[flag] == 0)
                 {
                     _shaderTypeFlags &= ~flag;
                 }
