@@ -165,7 +165,7 @@ namespace FenbeTia
 		/// <summary>
 		/// 액티브 스킬 정보
 		/// </summary>
-		public UnitSkill GetActiveData() { return ActiveDesc.GetSkillData(); }
+		public UnitSkill GetActiveData() { return ActiveDesc != null ? ActiveDesc.GetSkillData() : null; }
 		/// <summary>
 		/// 기본 스킬 정보
 		/// </summary>
@@ -198,7 +198,7 @@ namespace FenbeTia
 					break;
 			}
 
-			return skillDesc.GetSkillData();
+			return skillDesc != null ? skillDesc.GetSkillData() : null;
 		}
 
 		/// <summary>
