@@ -203,6 +203,7 @@ namespace FenbeTia
 		/// </summary>
 		public void OnBuffAdded(string buffName, StatusData[] statusDatas)
 		{
+			var oldDatas	= BuffNameMap.ContainsKey(buffName) ? BuffNameMap[buffName] : new StatusData[0];
 			// Removing first stops a type that the old buff had and the new one lacks from
 			// lingering.
 			if (BuffNameMap.ContainsKey(buffName))
@@ -226,7 +227,7 @@ namespace FenbeTia
 
 			// Recomputed only after every entry is stored. A type listed twice notifies listeners
 			// twice.
-			var affectedTypes	= statusDatas.Select(s => s.Type);
+			var affectedTypes	= statusDatas.Select(s => s.Type).Concat(oldDatas.Select(s => s.Type).Except(statusDatas.Select(s => s.Type)));
 			foreach (var item in affectedTypes)
 			{
 				StatusCache[item]	= GetStatusFinalValue(item);
@@ -290,6 +291,7 @@ namespace FenbeTia
 		/// </summary>
 		public void OnDebuffAdded(string debuffName, StatusData[] statusDatas)
 		{
+			var oldDatas	= DebuffNameMap.ContainsKey(debuffName) ? DebuffNameMap[debuffName] : new StatusData[0];
 			if (DebuffNameMap.ContainsKey(debuffName))
 			{
 				RemoveDebuff(debuffName);
@@ -309,7 +311,7 @@ namespace FenbeTia
 				}
 			}
 
-			var affectedTypes	= statusDatas.Select(s => s.Type);
+			var affectedTypes	= statusDatas.Select(s => s.Type).Concat(oldDatas.Select(s => s.Type).Except(statusDatas.Select(s => s.Type)));
 			foreach (var item in affectedTypes)
 			{
 				StatusCache[item]	= GetStatusFinalValue(item);
