@@ -109,7 +109,7 @@ namespace FenbeTia
 
         public void GetTargetsArray_op(NUnitObject actor, Vector3 position, List<NUnitObject> targets, bool includeEnemyHiddenUnit = true)
         {
-            GetTargets_op(targets, actor, position);
+            GetTargets_op(targets, actor, position, includeEnemyHiddenUnit);
         }
 
         public NUnitObject[] GetTargetsArray(NUnitObject actor, Vector3 position, bool includeEnemyHiddenUnit = true)
