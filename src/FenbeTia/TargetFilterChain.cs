@@ -63,7 +63,6 @@ namespace FenbeTia
             List<NUnitObject> targetables = targets.SelectTargetables().ToList();
             List<NUnitObject> existTargets = new List<NUnitObject>();
             NUnitObject target = null;
-            NUnitObject closestTarget = null;
             Vector3 pos = position.HasValue ? position.Value : actor.Position;
 
             while (true)
@@ -76,11 +75,10 @@ namespace FenbeTia
                     break;
                 
                 // Closest distance. If length exceeds length, you do not need to set a chain.
-                if (closestTarget != null && ChainDistance < UnityUtility.GetDistance(closestTarget.Position, target.Position))
+                if (ChainDistance < UnityUtility.GetDistance(pos, target.Position))
                     break;
 
                 pos = target.Position;
-                closestTarget = target;
                 existTargets.Add(target);
             }
 
