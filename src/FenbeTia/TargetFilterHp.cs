@@ -22,8 +22,7 @@ namespace FenbeTia
 
             float maxHpValue = target.GetStatusValue(StatusType.MaxHp);
             // An unset or non-positive MaxHp is replaced by the target's max HP status value.
-            if (!MaxHp.HasValue || MaxHp.Value <= 0f)
-                MaxHp = maxHpValue;
+            float maxHpBound = (!MaxHp.HasValue || MaxHp.Value <= 0f) ? maxHpValue : MaxHp.Value;
 
             if (!MinHpPercent.HasValue)
                 MinHpPercent = 0f;
@@ -37,7 +36,7 @@ namespace FenbeTia
             float ratio = hp / maxHpValue;
 
             // All four bounds are inclusive.
-            return hp >= MinHp.Value && hp <= MaxHp.Value && ratio >= MinHpPercent.Value && ratio <= MaxHpPercent.Value;
+            return hp >= MinHp.Value && hp <= maxHpBound && ratio >= MinHpPercent.Value && ratio <= MaxHpPercent.Value;
         }
     }
 }
