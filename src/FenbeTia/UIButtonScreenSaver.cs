@@ -23,7 +23,7 @@ namespace FenbeTia {
 		}
 
 		void Start() {
-			NUserManager.isAutoPlay.AddObserver(OnAutoPlay);
+			NUserManager.isAutoPlay.AddObserver(OnAutoPlay, true);
 		}
 
 	}
