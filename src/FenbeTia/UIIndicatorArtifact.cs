@@ -56,8 +56,8 @@ namespace FenbeTia
 					{
 						// A single tab counts only after the player reaches that tab's open level.
 						// Until then the count stays 0.
-						int openLevel = NCastleSettings.data.GetUserSkillOpenLevel(m_iTabIndex);
-						if (openLevel <= m_iPlayerLevel)
+						int openTabNo = NCastleSettings.data.GetUserArtifactOpenTab(m_iPlayerLevel);
+						if (m_iTabIndex <= openTabNo)
 						{
 							enumerable = NArtifact.Table.Values.Where((NArtifact x) => {return x.tabNo == m_iTabIndex;});
 						}
