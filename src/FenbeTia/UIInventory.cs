@@ -208,7 +208,8 @@ namespace FenbeTia
 				// item included. The row is then searched for rather than created again.
 				if (equipData == null || equipData.grade != selGrade)
 				{
-					UIInventoryTab.selectedTab.value = equipData.grade;
+					if (equipData != null)
+						UIInventoryTab.selectedTab.value = equipData.grade;
 					bLineTransform = false;
 				}
 			}
