@@ -403,12 +403,16 @@ namespace FenbeTia
             if (equipGrade != EQUIP_GRADE.NONE)
             {
                 EquipItemData itemData = EquipItemData.GetTableData(argUserEquip.equipID);
-                if (itemData == null || itemData.grade != equipGrade)
+                if (itemData != null && itemData.grade != equipGrade)
                 {
                     UIButtonTab<UIInventoryTab, EQUIP_GRADE>.selectedTab.value = itemData.grade;
                 }
                 else
                 {
+                    foreach (string materialID in m_lstMaterials)
+                    {
+                        AddItem(materialID);
+                    }
                     ClearMaterials();
                 }
             }
