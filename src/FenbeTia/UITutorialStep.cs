@@ -148,6 +148,8 @@ namespace FenbeTia
 		[SerializeField] private float m_fTextDelay = 1f;
 
 		private string m_szMessage = string.Empty;
+		private string m_szMessageKey = null;
+		private Coroutine m_coPlayPage = null;
 		private int m_iLetterIndex;
 
 		protected override void OnDestroy()
@@ -187,14 +189,18 @@ namespace FenbeTia
 			{
 				// The Text's authored content is used as the localization key, then cleared for
 				// typing.
-				m_szMessage = StringLocalizer.GetLocalizedString(m_txtMessage.text);
+				if (m_szMessageKey == null)
+					m_szMessageKey = m_txtMessage.text;
+				m_szMessage = StringLocalizer.GetLocalizedString(m_szMessageKey);
 				m_txtMessage.text = string.Empty;
 			}
 			
 			// Example: speed 5 gives 0.2 s per letter. A speed of 0 or less gives 5 s per letter.
 			float fDuration = m_fTextSpeed > 0f ? 1f / m_fTextSpeed : 5f;
 
-			StartCoroutine(CoPlayPage(m_szMessage, fDuration, m_fTextDelay));
+			if (m_coPlayPage != null)
+				StopCoroutine(m_coPlayPage);
+			m_coPlayPage = StartCoroutine(CoPlayPage(m_szMessage, fDuration, m_fTextDelay));
 		}
 
 		private System.Collections.IEnumerator CoPlayPage(string argMessage, float argLetterDuration, float argTextDelay)
