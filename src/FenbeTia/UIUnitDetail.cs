@@ -133,6 +133,7 @@ namespace FenbeTia
             // here.
             m_objClassButton.SafeSetActive(Unit.IsExistClass(unit.groupID));
             m_btnClassChange.SafeSetActive(false);
+            m_objBuyButton.SafeSetActive(false);
             return true;
         }
 
