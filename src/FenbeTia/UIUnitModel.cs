@@ -100,6 +100,7 @@ namespace FenbeTia
             if (pUB != null)
             {
                 m_lstModelInfos = pUB.ModelInfos;
+                bool isInitAnimation = pUB.IsInitAnimation;
 
                 for (int i = 0; i < m_lstModelInfos.Count; ++i)
                 {
@@ -110,23 +111,23 @@ namespace FenbeTia
                     if (modelObject == null)
                         continue;
 
+                    modelObject.GetComponentsInChildren(m_lstRenderers);
+                    foreach (var renderer in m_lstRenderers)
+                    {
+                        if (renderer == null)
+                            continue;
+
+                        // Renderer.materials gives this renderer its own material instances,
+                        // so the texture swap below affects only this model.
+                        var materials = renderer.materials;
+                        if (materials != null)
+                            m_lstMaterials.AddRange(materials);
+                    }
+
                     // The flag lives on the pooled object's bake info, so clips are added once per
                     // instance and not again when it is respawned.
-                    if (!pUB.IsInitAnimation)
+                    if (!isInitAnimation)
                     {
-                        modelObject.GetComponentsInChildren(m_lstRenderers);
-                        foreach (var renderer in m_lstRenderers)
-                        {
-                            if (renderer == null)
-                                continue;
-
-                            // Renderer.materials gives this renderer its own material instances,
-                            // so the texture swap below affects only this model.
-                            var materials = renderer.materials;
-                            if (materials != null)
-                                m_lstMaterials.AddRange(materials);
-                        }
-
                         Animation pAni = modelObject.GetComponent<Animation>();
                         if (pAni != null)
                         {
@@ -139,11 +140,11 @@ namespace FenbeTia
                                 if (pAni)
                                     pAni.AddClip(p, p.name);
                             }
-
-                            pUB.IsInitAnimation = true;
                         }
                     }
                 }
+
+                pUB.IsInitAnimation = true;
 
                 // Team textures are swapped only when both are assigned.
                 if (pUB.AllyTexture && pUB.EnemyTexture)
