@@ -15,6 +15,7 @@ namespace FenbeTia
 		/// spawn for the same Id replaces the older entry.
 		/// </summary>
 		static private Dictionary<int, UIUnitStatusObject> s_dicStatusObjects = new Dictionary<int, UIUnitStatusObject>();
+		static private HashSet<int> s_setPendingSpawns = new HashSet<int>();
 
 		private IEnumerator CoSpawnStatusObject(NUnitObject argUnitObj)
 		{
@@ -27,12 +28,24 @@ namespace FenbeTia
 				CategoryType = ResourceCategoryType.MiniStatusUi,
 				Name = szPrefabName
 			};
+			int nId = argUnitObj.Id;
+			s_setPendingSpawns.Add(nId);
 			yield return NPoolManager.ProcessSpawn(spawnReq, transform, true);
+
+			// A unit despawned while its bar was spawning is no longer pending, so its bar goes
+			// back to the pool.
+			bool bPending = s_setPendingSpawns.Remove(nId);
 
 			// Spawning is awaited, so the bar is registered only after the pool returns an object.
 			if(spawnReq.Result == null)
 			{
 				DebugEmpty.LogErrorFormat("CoSpawnStatusObject({0}) is Failed. {1} is not exist", argUnitObj.OriginalUnitId, szPrefabName);
+				yield break;
+			}
+
+			if(!bPending)
+			{
+				NPoolManager.Despawn(spawnReq.CategoryType, spawnReq.Result);
 				yield break;
 			}
 
@@ -47,7 +60,7 @@ namespace FenbeTia
 			}
 
 			uiStatus.Init(argUnitObj);
-			s_dicStatusObjects[argUnitObj.Id] = uiStatus;
+			s_dicStatusObjects[nId] = uiStatus;
 		}
 
 		private void ClearStatusObjects()
@@ -86,6 +99,7 @@ namespace FenbeTia
 				return;
 
 			int nId = argUnit.Id;
+			s_setPendingSpawns.Remove(nId);
 			UIUnitStatusObject ui;
 			if(!s_dicStatusObjects.TryGetValue(nId, out ui))
 				return;
