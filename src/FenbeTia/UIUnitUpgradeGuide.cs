@@ -123,9 +123,9 @@ namespace FenbeTia
 				if (userUnit != null)
 				{
 					iLoopLevel = userUnit.level;
-					if (NHeroManager.IsUserDeckMember(loopUnit.Id) && loopUnit.IsMaxLevel(userUnit.level) == false)
+					if (NHeroManager.IsUserDeckMember(loopUnit.Id))
 					{
-						loopCurrency = loopUnit.GetLevelUpPrice(userUnit.level);
+						if (loopUnit.IsMaxLevel(userUnit.level) == false) loopCurrency = loopUnit.GetLevelUpPrice(userUnit.level);
 					}
 					else if(NHeroManager.IsEquipAvailable(loopUnit.GetUnitDeckType()))
 					{
