@@ -364,7 +364,7 @@ namespace ObvaTro.CloudOnce
 
             // The total is capped at the max even if more periods have passed.
             m_iPoint.SetValue(Mathf.Min(usedPoint + addPoint, m_iMaxPoint));
-            m_datePointGenStart.SetValue(tmpNow);
+            m_datePointGenStart.SetValue(tmpNow.AddSeconds(-remainSecond));
           }
         }
 
