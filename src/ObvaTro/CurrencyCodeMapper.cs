@@ -31,7 +31,7 @@ namespace ObvaTro
 
 						// The first culture whose region uses this currency code supplies the
 						// symbol.
-						RegionInfo ri = new RegionInfo(ci[iIndex].LCID);
+						RegionInfo ri = new RegionInfo(ci[iIndex].Name);
 						if (ri.ISOCurrencySymbol == argCode)
 						{
 							szSymbol = ri.CurrencySymbol;
