@@ -114,7 +114,7 @@ namespace ObvaTro
 				}
 				else
 				{
-					iStkedHours += (iHours + iStkedHours) * 60;
+					iStkedHours = (iHours + iStkedHours) * 60;
 				}
 			}
 			else if (format.unitMin >= TimeFormat.Unit.HOUR)
@@ -134,7 +134,7 @@ namespace ObvaTro
 				}
 				else
 				{
-					iStkedHours += (iMinutes + iStkedHours) * 60;
+					iStkedHours = (iMinutes + iStkedHours) * 60;
 				}
 			}
 			else if (format.unitMin >= TimeFormat.Unit.MINUTE)
