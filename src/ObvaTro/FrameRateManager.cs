@@ -146,6 +146,10 @@ namespace ObvaTro
 				{
 					currentFrameRate.Value = m_iTargetFrameRate;
 				}
+				else
+				{
+					RestoreFrameRate();
+				}
 			}
 		}
 
