@@ -123,7 +123,7 @@ namespace ObvaTro
                 return a;
             }
 
-            if (a > int.MaxValue - b)
+            if (b > 0 && a > int.MaxValue - b)
             {
                 return int.MaxValue;
             }
