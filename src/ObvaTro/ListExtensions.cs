@@ -35,7 +35,8 @@ namespace ObvaTro
         /// </summary>
         public static T SafeGetAt<T>(this IList[] array, ValueType eIndex, T defaultValue = default(T))
         {
-            return SafeGetAt(array, (int)eIndex, defaultValue);
+            object element = SafeGetAt((IList<IList>)array, (int)eIndex);
+            return element is T ? (T)element : defaultValue;
         }
 
         public static IEnumerator<T> GetReverseEnumerator<T>(this IList<T> source)
