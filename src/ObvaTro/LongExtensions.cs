@@ -166,7 +166,7 @@ namespace ObvaTro
                 return a;
             }
 
-            if (a > long.MaxValue - b)
+            if (b > 0 && a > long.MaxValue - b)
             {
                 return long.MaxValue;
             }
