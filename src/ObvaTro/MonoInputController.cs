@@ -41,10 +41,11 @@ namespace ObvaTro
 					beforeTouchPhase = touch.phase;
 				}
 
-				if (iCount == 0)
-				{
-					OnInputUpdate();
-				}
+			}
+
+			if (Input.touchCount == 0)
+			{
+				OnInputUpdate();
 			}
 		}
 
