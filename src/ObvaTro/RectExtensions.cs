@@ -69,7 +69,7 @@ namespace ObvaTro
         /// </summary>
         public static Rect Extends(this Rect source, Vector2 argSize)
         {
-            return new Rect(source.min - argSize, source.size + argSize);
+            return new Rect(source.min - argSize, source.size + argSize * 2.0f);
         }
 
         /// <summary>
