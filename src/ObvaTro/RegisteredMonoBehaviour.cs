@@ -55,11 +55,12 @@ namespace ObvaTro
         }
 
         /// <summary>
-        /// Removes whatever entry holds this key.
+        /// Removes the entry for this key when it holds this behaviour.
         /// </summary>
         protected virtual void OnDestroy()
         {
-            if (isRegistered)
+            RegisteredMonoBehaviour cachedBehaviour = null;
+            if (isRegistered && s_dicCachedBehaviours.TryGetValue(BehaviourKey, out cachedBehaviour) && ReferenceEquals(cachedBehaviour, this))
                 s_dicCachedBehaviours.Remove(BehaviourKey);
         }
     }
