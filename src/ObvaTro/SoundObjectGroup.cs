@@ -95,6 +95,7 @@ namespace ObvaTro
 			}
 
 			argAudio.clip = audioClip;
+			argAudio.loop = false;
 			argAudio.PlayDelayed( argDelay );
 
 			return true;
