@@ -353,6 +353,8 @@ namespace ObvaTro
                     return CHINESE_SIMPLIFIED_COL_NAME;
                 case LANGUAGE.CHINESE_TRADITIONAL:
                     return CHINESE_TRADITIONAL_COL_NAME;
+                case LANGUAGE.JAPANESE:
+                    return JAPANESE_COL_NAME;
                 default:
                     break;
             }
