@@ -105,7 +105,7 @@ namespace ObvaTro
         {
             // Whole values skip trimming, so 100 keeps its zeros; otherwise 1.50 becomes "1.5".
             // Separators follow the current culture.
-            if (argValue == System.Math.Floor(argValue))
+            if (argValue == System.Math.Floor(argValue) || argPrecision == 0)
             {
                 return argValue.ToString("n0");
             }
