@@ -414,14 +414,14 @@ namespace ObvaTro
             // Drives the inner coroutine by hand, so the whole sequence stays under the single
             // m_coFetchServerTime handle.
             while (coServerTime.MoveNext())
-                yield return null;
+                yield return coServerTime.Current;
 
             // Plan 2) If unable to obtain the primary server time, try the fallback server.
             if (isSyncedServerTime == false)
             {
                 coServerTime = CoFetchServerTime(TimeGoogleUserContents.Uri, TimeGoogleUserContents.Parse);
                 while (coServerTime.MoveNext())
-                    yield return null;
+                    yield return coServerTime.Current;
             }
 
             // Plan 3) If unable to obtain any server time, set it to Local Time.
