@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -32,6 +33,8 @@ namespace ObvaTro
         [SerializeField]
         string m_szPageID = "YOUR_FACEBOOK_PAGE_ID";
 
+        bool m_bAppLeft;
+
         // CALLBACK
         //-------------------------------------------------------
         public void OnClick()
@@ -44,14 +47,27 @@ namespace ObvaTro
 
         void OpenLink(string szAppLink, string szWebLink)
         {
-            float fOpenTime = Time.timeSinceLevelLoad;
-            Application.OpenURL(szAppLink);
+            this.StartCoroutine(this.OpenLinkRoutine(szAppLink, szWebLink));
+        }
 
-            // If OpenURL returns within 1 s of level time, the web link is opened as well.
-            if (Time.timeSinceLevelLoad - fOpenTime <= 1f)
+        private IEnumerator OpenLinkRoutine(string szAppLink, string szWebLink)
+        {
+            this.m_bAppLeft = false;
+            Application.OpenURL(szAppLink);
+            yield return new WaitForSecondsRealtime(1f);
+
+            // If the application was not paused within 1 s, the web link is opened as well.
+            if (!this.m_bAppLeft)
             {
                 Application.OpenURL(szWebLink);
-                return;
+            }
+        }
+
+        private void OnApplicationPause(bool bPaused)
+        {
+            if (bPaused)
+            {
+                this.m_bAppLeft = true;
             }
         }
 
