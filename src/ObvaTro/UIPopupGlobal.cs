@@ -29,6 +29,8 @@ namespace ObvaTro
 
 		protected override void		OnDestroy()
 		{
+			base.OnDestroy();
+
 			// Clears the reference only if it points to this object, so a newer instance of the
 			// same type stays reachable.
 			if (instance == this)
@@ -80,6 +82,8 @@ namespace ObvaTro
 
 		protected override void		OnDestroy()
 		{
+			base.OnDestroy();
+
 			if (instance == this)
 			{
 				instance = null;
