@@ -5,12 +5,12 @@ namespace ObvaTro
 	public static class UtilPhysics
 	{
 		/// <summary>
-		/// Elapsed time comes from Time.time and is capped at duration, so the position holds at
+		/// Elapsed time is curTime minus startTime and is capped at duration, so the position holds at
 		/// the landing offset. x and z move at constant speed, and y is under gravity.
 		/// </summary>
 		public static Vector3 GetThrowPosition(Vector3 speed, float gravity, float startTime, float duration, float curTime)
 		{
-			var fTime = Mathf.Min(duration, Time.time - startTime);
+			var fTime = Mathf.Min(duration, curTime - startTime);
 			var position = new Vector3(
 				UtilPhysics.GetDistance(fTime, speed.x),
 				UtilPhysics.GetAccelDistance(fTime, gravity, speed.y),
