@@ -8,7 +8,7 @@ namespace Tests
 	/// <summary>The skill rules a battle rests on, on units spawned as UnitObjectManager sets them up after the pool.</summary>
 	public class SkillTests
 	{
-		const int Attacker = 990001, CriticalAttacker = 990002, Defender = 990003;
+		const int Attacker = 990001, CriticalAttacker = 990002, Defender = 990003, Tank = 990004;
 
 		class Stage : IStageData
 		{
@@ -40,6 +40,7 @@ namespace Tests
 			Row(Attacker, "\"PhysicalDamage\":100,\"AbilityPower\":40,\"CriticalChance\":0");
 			Row(CriticalAttacker, "\"PhysicalDamage\":100,\"CriticalChance\":1");
 			Row(Defender, "\"MaxHp\":1000,\"Armor\":50,\"MagicResistance\":100");
+			Row(Tank, "\"MaxHp\":2000");
 			NGameController.StartStage(new Stage(), 1);
 		}
 
@@ -114,9 +115,22 @@ namespace Tests
 			Assert.Equal(70f, unit.GetStatusValue(StatusType.Armor));    // at MaximumStackCount
 			Assert.True(unit.HasBuff("ArmorUp"));
 
+			// The name given again with other entries takes back the Armor the old ones gave.
+			buff.StatusChangeDatas = new[] { StatusLevelData.Create(StatusType.MagicResistance, 10f, 0f, false) };
+			Execute(buff, unit, unit, SkillActionType.Active, 1);
+			Assert.Equal(50f, unit.GetStatusValue(StatusType.Armor));
+
+			// A shrinking debuff given twice is undone once, back to the model's own size.
+			var shrink = new BehaviourDescDebuff { Name = "Shrink", DurationSeconds = 1f, MaximumStackCount = 2, ChangeModelScale = -0.2f };
+			Transform model = unit.GetComponent<UnitObjectBakeInfo>().ModelInfos[0].ModelObject.transform;
+			Execute(shrink, unit, unit, SkillActionType.Active, 1);
+			Execute(shrink, unit, unit, SkillActionType.Active, 1);
+
 			StandIn.RunFrames(40);    // past DurationSeconds at 30 ticks a second
 			Assert.False(unit.HasBuff("ArmorUp"));
 			Assert.Equal(50f, unit.GetStatusValue(StatusType.Armor));
+			StandIn.RunFrames(20);    // the scale tweens back over 0.5 s
+			Assert.Equal(1f, model.localScale.x, 3);
 		}
 
 		[Fact]
@@ -145,6 +159,7 @@ namespace Tests
 			var actor = Spawn(Attacker, TeamSide.PlayerLeft, 0f);
 			var near = Spawn(Defender, TeamSide.PlayerRight, 3f);
 			var far = Spawn(Defender, TeamSide.PlayerRight, 8f);
+			var tank = Spawn(Tank, TeamSide.PlayerRight, 12f);
 			Spawn(Defender, TeamSide.PlayerLeft, 1f);    // an ally nearer still is not an enemy
 			far.UpdateHp(-300f);
 			near.UpdateHp(-100f);
@@ -159,6 +174,11 @@ namespace Tests
 			Assert.Equal(new[] { far }, lowestHp.GetTargets(actor));
 			lowestHp.GetTargets_op(list, actor);
 			Assert.Equal(new[] { far }, list);
+
+			// Without its own MaxHp the HP filter bounds each enemy by that enemy's max HP, call after call.
+			var healthy = new TargetDescription { Side = TargetSideTypeFlag.Enemy, ObjectType = UnitObjectTypeFlag.Enemy, Filters = new TargetFilter[] { new TargetFilterHp { MinHpPercent = 0.8f } } };
+			Assert.Equal(new[] { near, tank }, healthy.GetTargets(actor));
+			Assert.Equal(new[] { near, tank }, healthy.GetTargets(actor));
 		}
 	}
 }
