@@ -1,99 +1,40 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System;
+using static ObvaTro.EventEx;
 
 namespace ObvaTro
 {
-	public class		FirebaseCloudMailBox
-						: FirebaseMailBox
-	{
-		//============================================================================
-		// Property
-		//----------------------------------------------------------------------------
-		public		static	List<int>		mailSaves
-		{
-			get { return new List<int>(); }
-		}
-		
-		public		static	List<FirebaseMailData>		userMails
-		{
-			get { return new List<FirebaseMailData>(); }
-		}
-		
-		//============================================================================
-		// event
-		//----------------------------------------------------------------------------
-		
-		// while load mail list successfully, this event called.
-		public				static	EventEx.Type<List<FirebaseMailData>>	onUserMailList;
-		
-		public				static	EventEx.Type<FirebaseMailData>			onReceivedMail;
-				
-		//============================================================================
-		// Interface
-		//----------------------------------------------------------------------------
-		
-		static public		void				SaveMails			()
+	/// <summary>
+	/// Mail box component. Its mail list event hands subscribers an IEnumerable of
+	/// FirebaseMailData.
+	/// </summary>
+	public class FirebaseMailBox : MonoBehaviour {
+
+		public static Type<IEnumerable<FirebaseMailData>> onFirebaseMailList = new Type< IEnumerable<FirebaseMailData>>();
+
+		public const string KEY_MAIL_ID_PREFIX = "MAIL_ID_";
+		/// <summary>
+		/// Stored mail IDs use this key and the MAIL_ID_ prefix. The list is split on commas.
+		/// </summary>
+		public const string KEY_MAIL_ID_LIST = "MAIL_ID_LIST";
+		private static readonly char[] DELIMETER_MAIL_ID_LIST = { ',' };
+
+		public static void RefreshMailBox()
 		{
 		}
 
-		public static void RequestRecvMail( int newID )
-		{
-		}
-		
-		protected			virtual		void		ProcessAttachment(IAttachment newAttachment)
-		{
-			if ( newAttachment == null )
-				return;
-		}
-		
-		protected			override	void		OnDestroy()
-		{
-			base.OnDestroy();
-		}
-
-		protected	virtual		void	Awake()
+		protected virtual void OnDestroy()
 		{
 		}
 
-		protected			override		void		Start()
-		{
-			base.Start();
-		}
-		
-		protected			override		void		Update()
-		{
-			base.Update();
-		}
-	}
 
-	internal struct TextLanguage
-	{
-		public string kor;
-		public string eng;
-
-		public string GetText( StringLocalizer.LANGUAGE argLanguage )
+		protected virtual void Start()
 		{
-			switch ( argLanguage )
-			{
-				case StringLocalizer.LANGUAGE.KOREAN:
-					return kor;
-			}
-
-			return eng;
 		}
 
-		public static string GetText( StringLocalizer.LANGUAGE argLang, string argText )
+		protected virtual void Update()
 		{
-			try
-			{
-				TextLanguage dicText = JsonUtility.FromJson<TextLanguage>( argText );
-				return dicText.GetText( argLang );
-			}
-			catch
-			{
-				return argText;
-			}
 		}
 	}
 }
