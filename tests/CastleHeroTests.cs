@@ -11,7 +11,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// J4/J5/J7: castle and archer upgrade, heroes/towers/captains, unit cards and artifacts, each through the first
+	/// Castle and archer upgrade, heroes/towers/captains, unit cards and artifacts, each through the first
 	/// commit's button handler on a new account (tables from src/Resources), checked in the saved prefs file.
 	/// </summary>
 	public class CastleHeroTests

@@ -10,7 +10,7 @@ using static Host.Scenes;
 
 namespace Tests
 {
-	/// <summary>The library's clock, network watch and popups, driven by the stand-in's frame loop (issues 3 and 4).</summary>
+	/// <summary>The library's clock, network watch and popups, driven by the stand-in's frame loop.</summary>
 	public class EngineTests
 	{
 		/// <summary>TimeManager keeps its clock in statics; a test that runs one puts them back.</summary>

@@ -10,7 +10,7 @@ using static Host.Scenes;
 
 namespace Tests
 {
-	/// <summary>The ObvaTro library's rules that the jobs rest on (issue 5): observables, saved values, tables, caches, texts.</summary>
+	/// <summary>The ObvaTro library's rules that the jobs rest on: observables, saved values, tables, caches, texts.</summary>
 	public class LibraryTests
 	{
 		[Fact]

@@ -18,7 +18,7 @@ using static Host.Scenes;
 
 namespace Tests
 {
-	/// <summary>J20-J22 and the wave upload of J2: the game's NetworkManager against the game server stand-in.
+	/// <summary>Log-in, ranks, profile, guilds and the stage's wave upload: the game's NetworkManager against the game server stand-in.
 	/// Each test starts the game's network side as the app start does, against a new server on a free loopback port.</summary>
 	public class NetworkTests : IDisposable
 	{
