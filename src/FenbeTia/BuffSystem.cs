@@ -362,9 +362,7 @@ namespace FenbeTia
 					yield break;
 				}
 
-				NEffectComponent effectComponent = tf.GetComponent<NEffectComponent>();
-				if (effectComponent == null)
-					effectComponent = tf.gameObject.AddComponent<NEffectComponent>();
+				NEffectComponent effectComponent = tf.GetComponent<NEffectComponent>() ?? tf.gameObject.AddComponent<NEffectComponent>();
 				effectComponent.Init(desc, arg.Actor, arg.SkillActionType, target, arg.Position, arg.Direction);
 			}
 		}
