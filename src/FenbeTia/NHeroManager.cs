@@ -742,6 +742,7 @@ namespace FenbeTia
                     else
                     {
                         unit = SpawnUnit<T>(user, tfPos);
+                        if (unit == null) continue;
                         m_dicDeployedAllUnits[unit.OriginalUnitId] = unit;
                         spawned = true;
                     }
