@@ -94,6 +94,14 @@ namespace Tests
 			// Magical damage meets MagicResistance 100, not Armor: 40 * 2 * 100 / 200 = 40.
 			Execute(BehaviourDescDamage.CreateDamage(DamageType.Magical, StatusType.AbilityPower, 2f, true), Spawn(Attacker, TeamSide.PlayerLeft, 0f), target, SkillActionType.Active);
 			Assert.Equal(660f, target.Hp, 3);
+
+			// A return to base starts its follow-up damage once, on all its targets: 100 to each.
+			var second = Spawn(Defender, TeamSide.PlayerRight, 6f);
+			var back = new BehaviourDescReturnToBase { BehaviourDescsOnReturnToBase = new BehaviourDescription[] { BehaviourDescDamage.CreateDamage(DamageType.Physical, StatusType.PhysicalDamage, 1.5f, true) } };
+			var arg = new SkillSystem.Argument { Actor = Spawn(Attacker, TeamSide.PlayerLeft, 0f), Targets = new List<NUnitObject> { target, second }, SkillActionType = SkillActionType.Active, BuffActionMultiplier = 1, AttackSpeedMultiplier = 1f };
+			SceneBase.ReqStartCoroutine(back.GetActionBehaviour().ProcessExecute(back, arg));
+			StandIn.RunFrames(2);
+			Assert.Equal(new[] { 560f, 900f }, new[] { target.Hp, second.Hp });
 		}
 
 		[Fact]

@@ -21,19 +21,19 @@ namespace FenbeTia
 
                 if (returnToBaseDesc.RemoveAllCrowdControls)
                     target.RemoveAllCrowdControls();
+            }
 
-                // The follow-up behaviours start once per target, all with the same argument.
-                var process = ProcessBehavioursOnReturnToBase(returnToBaseDesc.BehaviourDescsOnReturnToBase, arg, executingBehaviours);
-                if (process != null)
+            // The follow-up behaviours start once, with the argument that holds all the targets.
+            var process = ProcessBehavioursOnReturnToBase(returnToBaseDesc.BehaviourDescsOnReturnToBase, arg, executingBehaviours);
+            if (process != null)
+            {
+                if (executingBehaviours != null)
                 {
-                    if (executingBehaviours != null)
-                    {
-                        var tuple = new System.Tuple<IEnumerator, ActionBehaviour>(process, null);
-                        executingBehaviours.Add(tuple);
-                    }
-
-                    SceneBase.ReqStartCoroutine(process);
+                    var tuple = new System.Tuple<IEnumerator, ActionBehaviour>(process, null);
+                    executingBehaviours.Add(tuple);
                 }
+
+                SceneBase.ReqStartCoroutine(process);
             }
         }
         

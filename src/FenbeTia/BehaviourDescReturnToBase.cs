@@ -1,7 +1,7 @@
 namespace FenbeTia
 {
     /// <summary>
-    /// [귀환] Runs BehaviourDescsOnReturnToBase for each target.
+    /// [귀환] Runs BehaviourDescsOnReturnToBase once, on all the targets.
     /// </summary>
     public class BehaviourDescReturnToBase : BehaviourDescription
     {
