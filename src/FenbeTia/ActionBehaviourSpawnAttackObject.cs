@@ -110,8 +110,7 @@ namespace FenbeTia
 
             if (behaviourDesc.IsSyncWithRangeCount)
             {
-                // OffsetsOfSkillEffect must hold at least RangeCountOfSkillEffect entries. These
-                // objects get the attacker as their last argument.
+                // OffsetsOfSkillEffect must hold at least RangeCountOfSkillEffect entries.
                 for (int i = 0, count = behaviourDesc.RangeCountOfSkillEffect; i < count; ++i)
                 {
                     var rangeOffset = new Vector3(
@@ -121,7 +120,7 @@ namespace FenbeTia
                     // Offsets are local to dir: their forward axis maps onto dir.
                     var pos = basePosNullable.Value + (Quaternion.FromToRotation(Vector3.forward, dir) * rangeOffset);
                     
-                    AttackObjectManager.SpawnAttackObject(behaviourDesc, pos, argEndPos, dir, skillArg, attacker);
+                    AttackObjectManager.SpawnAttackObject(behaviourDesc, pos, argEndPos, dir, skillArg, argShootTarget);
                 }
             }
             else
