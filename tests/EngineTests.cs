@@ -161,6 +161,16 @@ namespace Tests
 				Assert.False(dialog.isOpend);
 				Assert.False(TimeManager.isGamePaused);
 				Assert.Equal(2f, Time.timeScale);
+
+				// Opened again during a delayed close, it ends the old opening and keeps the new close handler for its own close.
+				Set(dialog, "m_fCloseDelay", 1f);
+				int first = 0, second = 0;
+				dialog.Open(() => first++);
+				dialog.ReqClose();
+				dialog.Open(() => second++);
+				Assert.Equal(new[] { 1, 0 }, new[] { first, second });
+				dialog.Close();
+				Assert.Equal(new[] { 1, 1 }, new[] { first, second });
 			}
 			finally { StandIn.Reset(); ResetClock(); }
 		}

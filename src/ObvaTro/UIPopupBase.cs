@@ -84,15 +84,16 @@ namespace ObvaTro
 
 		public	virtual void					Open(EventEx.On onClose = null)
 		{
-			// onClose goes to vo before any check, even when the popup is already open.
-			vo.Set(onClose);
-
 			// A pending delayed close is finished silently first, so the running coroutine cannot
 			// hide the popup after it reopens.
 			if (m_coClose.IsRunning())
 			{
 				CloseSilently();
 			}
+
+			// onClose goes to vo after that close, and before the check, even when the popup is
+			// already open.
+			vo.Set(onClose);
 
 			if (isOpend)
 			{
