@@ -42,7 +42,7 @@ namespace FenbeTia {
 		void OnBattleSpeed(int argSpeedIdex) {
 			BattleSpeed battleSpeed = NUserSettings.data.GetBattleSpeed(argSpeedIdex);
 			if (m_txtName != null) {
-				m_txtName.text = battleSpeed.name;
+				m_txtName.SetLocalizedText(battleSpeed.name);
 			}
 			if (m_imgSpeed != null) {
 				m_imgSpeed.sprite = battleSpeed.icon;
