@@ -158,6 +158,13 @@ namespace Tests
 			Assert.False(unit.CrowdControlSystem.Exists(CrowdControlType.Stun));
 			Assert.True(unit.IsSelfMovable());
 			Assert.True(unit.CrowdControlSystem.State.IsDefaultAttackable);
+
+			// Knocked back, it faces away from the push; a move action asked for meanwhile is refused and doesn't turn it.
+			unit.MoveSystem.TryChangeState(MoveStateType.KnockBack, null, new Vector3(2f, 0f, 0f), 1f);
+			unit.OnMoveActionExecuted(new Vector3(0f, 0f, 3f), 1f);
+			StandIn.RunFrames(10);
+			Assert.Equal(MoveStateType.KnockBack, unit.MoveSystem.StateType);
+			Assert.Equal(-1f, unit.Tf.forward.x, 3);
 		}
 
 		[Fact]

@@ -95,6 +95,9 @@ namespace FenbeTia
                     break;
 
                 case MoveStateType.Action:
+                    // MoveByAction turns the unit as it is made, so one that would be refused is not made.
+                    if (_state != null && _state.Priority > MovePriority.Action)
+                        return false;
                     state = new MoveByAction(_actor, destination.Value, durationSeconds);
                     break;
 
