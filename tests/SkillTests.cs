@@ -71,7 +71,12 @@ namespace Tests
 		/// <summary>Runs a behaviour as a skill action does (ActionBehaviour.ProcessExecute on the scene) for a few frames.</summary>
 		static void Execute(BehaviourDescription desc, NUnitObject actor, NUnitObject target, SkillActionType actionType, int frames = 2)
 		{
-			var arg = new SkillSystem.Argument { Actor = actor, Targets = new List<NUnitObject> { target }, SkillActionType = actionType, BuffActionMultiplier = 1, AttackSpeedMultiplier = 1f };
+			Execute(desc, actor, new List<NUnitObject> { target }, actionType, frames);
+		}
+
+		static void Execute(BehaviourDescription desc, NUnitObject actor, List<NUnitObject> targets, SkillActionType actionType, int frames = 2)
+		{
+			var arg = new SkillSystem.Argument { Actor = actor, Targets = targets, SkillActionType = actionType, BuffActionMultiplier = 1, AttackSpeedMultiplier = 1f };
 			SceneBase.ReqStartCoroutine(desc.GetActionBehaviour().ProcessExecute(desc, arg));
 			StandIn.RunFrames(frames);
 		}
@@ -98,9 +103,7 @@ namespace Tests
 			// A return to base starts its follow-up damage once, on all its targets: 100 to each.
 			var second = Spawn(Defender, TeamSide.PlayerRight, 6f);
 			var back = new BehaviourDescReturnToBase { BehaviourDescsOnReturnToBase = new BehaviourDescription[] { BehaviourDescDamage.CreateDamage(DamageType.Physical, StatusType.PhysicalDamage, 1.5f, true) } };
-			var arg = new SkillSystem.Argument { Actor = Spawn(Attacker, TeamSide.PlayerLeft, 0f), Targets = new List<NUnitObject> { target, second }, SkillActionType = SkillActionType.Active, BuffActionMultiplier = 1, AttackSpeedMultiplier = 1f };
-			SceneBase.ReqStartCoroutine(back.GetActionBehaviour().ProcessExecute(back, arg));
-			StandIn.RunFrames(2);
+			Execute(back, Spawn(Attacker, TeamSide.PlayerLeft, 0f), new List<NUnitObject> { target, second }, SkillActionType.Active);
 			Assert.Equal(new[] { 560f, 900f }, new[] { target.Hp, second.Hp });
 		}
 
